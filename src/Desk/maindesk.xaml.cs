@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace Constructor.Desk
+{
+    /// <summary>
+    /// Логика взаимодействия для maindesk.xaml
+    /// </summary>
+    public partial class MainDesk : UserControl
+    {
+        /// <summary>
+        /// Main workspace with three fields: control zones, directions, sections.
+        /// </summary>
+        public MainDesk()
+        {
+            InitializeComponent();
+        }
+    }
+}

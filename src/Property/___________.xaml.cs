@@ -1,0 +1,48 @@
+using Constructor.TreeItems;
+using Constructor.Types;
+using Constructor.UI;
+using Constructor.UIForms;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Constructor.Property
+{
+    /// <summary>
+    /// Interaction logic for СвойстваБДУ.xaml
+    /// </summary>
+    public partial class СвойстваБДУ : UserControl
+    {
+        /// <summary>
+        /// The smoke-control block becomes the DataContext; the valve button reuses the block's own
+        /// handler.
+        /// </summary>
+        public СвойстваБДУ(ref БлокДымоудаления obj)
+        {
+            this.DataContext = obj;
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Событие для смены наименования БДУ
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            (this.DataContext as BaseTreeViewItemClass).Наименование = tbНаименование.Text;
+        }
+
+        /// <summary>
+        /// Событие нажатия на кнопку "Настройка полей управляемых клапанов."
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void BtnEditValves_Click(object sender, RoutedEventArgs e)
+        {
+            // The handler is called directly with null sender and args, so it must not depend on
+            // either.
+            if (this.DataContext is БлокДымоудаления obj)
+                obj.MiConfig_Click(null, null);
+        }
+    }
+}
