@@ -1,4 +1,3 @@
-using CommonResources;
 using DockWExtension.Layout;
 using System;
 using System.Linq;
@@ -19,7 +18,6 @@ using Constructor.UI;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using Constructor.USB;
-using Constructor.Properties;
 using System.Windows.Controls.Ribbon;
 using Microsoft.Win32;
 using System.Configuration;

@@ -25,7 +25,7 @@ namespace Constructor.Desk
                 // Deselecting only hides the frame.
                 if (value) // выделен текущий раздел
                 {
-                    ((Window.GetWindow(Application.Current.MainWindow) as MainWindow).ItemToPropertyWindow(ref раздел, true));
+                    (Window.GetWindow(Application.Current.MainWindow) as MainWindow).ItemToPropertyWindow(ref раздел, true);
                 }
                 brSelectionBorder.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
             }

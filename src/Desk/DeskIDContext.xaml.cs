@@ -5,7 +5,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 
 using Constructor.UI;
-using Constructor.UI.DefaultItems;
 using System.Collections.Generic;
 
 namespace Constructor.Desk

@@ -4,8 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using CommonLib.Services;
-using Constructor.Converters;
 using Constructor.Desk;
 using Constructor.UI;
 

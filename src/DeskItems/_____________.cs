@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Constructor.Converters;
 using Constructor.UI;
 
 namespace Constructor.DeskItems

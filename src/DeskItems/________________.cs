@@ -1,15 +1,8 @@
-using Constructor.Devices;
-using Constructor.Model.UniObjects;
 using Constructor.UI;
 using Constructor.UIForms;
-using Constructor.XMLOut;
-using Core;
-using Core.Collections;
-using Core.EventLogging;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Constructor.Catalog;
 using System.Collections.Concurrent;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Linq;
@@ -220,14 +213,5 @@ namespace Constructor.DeskItems
 			System.Windows.Controls.Image img = (System.Windows.Controls.Image)Application.Current.Resources["m_imgDirection_16x16"];
 			IconImage = img.Source;
 		}
-	}
-	/// <summary>
-	/// Group type values are declared in this order, with НеИспользуется first.
-	/// </summary>
-	public enum ПеречислениеТипыГруппУправления
-	{
-		НеИспользуется,
-		Зоны,
-		Управления
 	}
 }

@@ -1,4 +1,3 @@
-using Constructor.Types;
 using Constructor.UI;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using Constructor.DeskItems;
-using Constructor.Types;
 using Constructor.UI;
 using Constructor.UIForms;
 using System.Windows;

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using System.Windows.Threading;
+using Constructor.UI;
 
 namespace Constructor.TreeItems
 {

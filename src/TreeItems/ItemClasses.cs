@@ -27,7 +27,7 @@ namespace Constructor.TreeItems
             icount = (int)LoadCfg.ParseElement(value);
          else if (name == "Наименование")
             Наименование = (string)LoadCfg.ParseElement(value);
-         else if (GetEnumName(contextType) == name || GetEnumName(SerializeContextType.КонецУзла) == name)
+         else if (FieldNameHelper.GetEnumName(contextType) == name || FieldNameHelper.GetEnumName(SerializeContextType.КонецУзла) == name)
          {
             UpdateDisplayName();
          }
@@ -120,7 +120,7 @@ namespace Constructor.TreeItems
             icount = (int)LoadCfg.ParseElement(value);
          else if (name == "Наименование")
             Наименование = (string)LoadCfg.ParseElement(value);
-         else if (GetEnumName(contextType) == name || GetEnumName(SerializeContextType.КонецУзла) == name)
+         else if (FieldNameHelper.GetEnumName(contextType) == name || FieldNameHelper.GetEnumName(SerializeContextType.КонецУзла) == name)
          {
             UpdateDisplayName();
          }
@@ -215,7 +215,7 @@ namespace Constructor.TreeItems
             Наименование = LoadCfg.ParseElement(value) as string;
          else if (name == "DeviceAddress")
             DeviceAddress = (int)LoadCfg.ParseElement(value);
-         else if (GetEnumName(contextType) == name || GetEnumName(SerializeContextType.КонецУзла) == name)
+         else if (FieldNameHelper.GetEnumName(contextType) == name || FieldNameHelper.GetEnumName(SerializeContextType.КонецУзла) == name)
          {
             ItemText = DataHelper.GenerateDeviceTreeNodeName(this);
             keys = (Ключи)FileHelper.FindNodeObject(Items, SerializeContextType.Ключи);
@@ -353,7 +353,7 @@ namespace Constructor.TreeItems
          if (name == "Наименование") { Наименование = (string)LoadCfg.ParseElement(value); }
          else if (name == "Тип") { Тип = (ПеречислениеТипПЦ)LoadCfg.ParseElement(value); }
          else if (name == "Тактика") { Тактика = (ПеречислениеТактикиПЦ)LoadCfg.ParseElement(value); }
-         else if (GetEnumName(contextType) == name || GetEnumName(SerializeContextType.КонецУзла) == name) { TreeNameUpdate(); }
+         else if (FieldNameHelper.GetEnumName(contextType) == name || FieldNameHelper.GetEnumName(SerializeContextType.КонецУзла) == name) { TreeNameUpdate(); }
          else
             return false;
          return true;
@@ -469,7 +469,7 @@ namespace Constructor.TreeItems
             UnitsCount = (int)LoadCfg.ParseElement(value);
          else if (name == "Тип")
             Тип = (ПеречислениеТипАЛ)LoadCfg.ParseElement(value);
-         else if (GetEnumName(contextType) == name || GetEnumName(SerializeContextType.КонецУзла) == name)
+         else if (FieldNameHelper.GetEnumName(contextType) == name || FieldNameHelper.GetEnumName(SerializeContextType.КонецУзла) == name)
          {
             TreeNameUpdate();
          }
@@ -779,7 +779,7 @@ namespace Constructor.TreeItems
          {
             DeviceAddress = (int)LoadCfg.ParseElement(value);
          }
-         else if (GetEnumName(contextType) == name || GetEnumName(SerializeContextType.КонецУзла) == name)
+         else if (FieldNameHelper.GetEnumName(contextType) == name || FieldNameHelper.GetEnumName(SerializeContextType.КонецУзла) == name)
          {
             ItemText = DataHelper.GenerateDeviceTreeNodeName(this);
             v12 = (Выход12В)FileHelper.FindNodeObject(Items, SerializeContextType.Выход12в);

@@ -263,7 +263,7 @@ namespace Constructor.TreeItems
 
 
         // Сериализация конфигурации в файл
-        public byte[] SerializeConfiguration(string tmpFileName)
+        public byte[] SerializeConfiguration(string tmpFileName = null)
         {
             var mw = Window.GetWindow(Application.Current.MainWindow) as MainWindow;
             try

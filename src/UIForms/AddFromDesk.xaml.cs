@@ -7,6 +7,7 @@ using Constructor.Desk;
 using Constructor.TreeItems;
 using Constructor.UI;
 using Constructor.UIForms;
+using swVisibility = System.Windows.Visibility;
 
 namespace Constructor.UIForms
 {

@@ -1,7 +1,5 @@
-using Constructor.DataSets;
 using Constructor.Desk;
 using Constructor.UI;
-using Constructor.UI.ViewModels;
 using Constructor.TreeItems;
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-using Constructor.Misc;
 using Constructor.TreeItems;
 using System.Collections.Generic;
 using System.Linq;
