@@ -1023,7 +1023,7 @@ namespace Constructor
             if (!CheckUnsavedChangesWorkflow()) return;
 
             OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.Filter = Application.Current.Resources["m_textTORROROComment"] + " (*.torroro)|*.torroro|" + "All files (*.*)|*.*";
+            openFileDialog.Filter = Application.Current.Resources["m_textVRSKComment"] + " (*.vrsk)|*.vrsk|" + Application.Current.Resources["m_textTORROROComment"] + " (*.torroro)|*.torroro|" + "All files (*.*)|*.*";
             openFileDialog.FilterIndex = 1;
             openFileDialog.RestoreDirectory = true;
 

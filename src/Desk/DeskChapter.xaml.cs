@@ -343,23 +343,23 @@ namespace Constructor.Desk
             var visualBackup = ConfigHistoryManager.BackupVisualPosition(targetChapter);
             // If the section has no visual parent, nothing is deleted and no undo step is
             // recorded.
-            if (visualBackup.Parent == null) return; // раздел не в визуальном дереве
+            if (visualBackup.parentPanel == null) return; // раздел не в визуальном дереве
 
             // All snapshots must be taken before RemoveSelf. RemoveSelf empties the panels and the
             // accessor lists that undo needs to rebuild.
-            var savedDirections = ConfigHistoryManager.BackupInternalPanel(
+            var savedDirections = ConfigHistoryManager.BackupInternalPanel<DeskChapterContext>(
                 spDirectionsContent.Children,
                 dcc => dcc.direction != null,
                 dcc => dcc.direction.направление.ParentAccessorsList,
                 targetChapter);
 
-            var savedFlors = ConfigHistoryManager.BackupInternalPanel(
+            var savedFlors = ConfigHistoryManager.BackupInternalPanel<DeskChapterContext>(
                 spFlorsContent.Children,
                 dcc => dcc.direction != null,
                 dcc => dcc.direction.направление.ParentAccessorsList,
                 targetChapter);
 
-            var savedTechFlors = ConfigHistoryManager.BackupInternalPanel(
+            var savedTechFlors = ConfigHistoryManager.BackupInternalPanel<DeskChapterContext>(
                 spTechFlorsContent.Children,
                 dcc => dcc.direction != null,
                 dcc => dcc.direction.направление.ParentAccessorsList,
@@ -393,7 +393,7 @@ namespace Constructor.Desk
                     // их из UI-панелей контроллера или из списка Hidden в модуле устройств.
                     foreach (var entry in savedDirections.Concat(savedFlors).Concat(savedTechFlors))
                     {
-                        if (entry.Element is DeskChapterContext dcc)
+                        if (entry.element is DeskChapterContext dcc)
                         {
                             var accessorList = dcc.direction?.направление?.ParentAccessorsList;
                             if (accessorList != null && accessorList.Contains(targetChapter))

@@ -143,17 +143,17 @@ namespace Constructor.Desk
             Action actionUndo = () =>
             {
                 targetContext.ParentAccessor = oldParentAccessor;
+                Constructor.UIForms.ConfigHistoryManager.RestoreVisualPosition((parent, element, index));
                 if (oldParentAccessor != null)
                 {
                     var oldAccessor = oldParentAccessor;
                     var dir = currentDirection?.направление;
-                    // Undo restores the accessor link and counters before reinserting the tile,
-                    // then reopens the parent so the restored tile is visible.
+                    // Undo reinserts the tile, restores the accessor link and counters, then
+                    // reopens the parent so the restored tile is visible.
                     dir?.ParentAccessorsList?.Add(oldAccessor);
                     oldAccessor.InvalidateCounters();
                     oldAccessor.IsMinimized = false;
                 }
-                Constructor.UIForms.ConfigHistoryManager.RestoreVisualPosition((parent, element, index));
                 targetContext.IsSelected = true;
             };
 

@@ -128,7 +128,7 @@ namespace Constructor.Desk
             var visualBackup = ConfigHistoryManager.BackupVisualPosition(targetContext);
             // Without a panel to record, the position could not be restored later, so the detach
             // is not carried out at all.
-            if (visualBackup.panel == null)
+            if (visualBackup.parentPanel == null)
                 return;
 
             // The accessor is read before RemoveSelf clears it. The history lambdas need it to
@@ -140,21 +140,23 @@ namespace Constructor.Desk
 
             ConfigHistoryManager.PlaceCommand(
                 $"отвязка устройства \"{device?.ItemText}\"",
-                redo: () =>
+                undo: () =>
                 {
                     if (targetContext.device != null)
                         targetContext.device.ParentAccessor = oldParentAccessor;
+
+                    // The tile goes back before the counters are recounted from the panel.
+                    ConfigHistoryManager.RestoreVisualPosition(visualBackup);
 
                     if (oldParentAccessor is DeskZone oldZone)
                         oldZone.InvalidateCounters();
                     else if (oldParentAccessor is DeskDirection oldRoot)
                         oldRoot.InvalidateCounters();
 
-                    ConfigHistoryManager.RestoreVisualPosition(visualBackup);
                     device.IsSelected = false;
                     IsSelected = true;
                 },
-                undo: () =>
+                redo: () =>
                 {
                     targetContext.RemoveSelf();
                     UIHelpers.ClearSelection();

@@ -340,7 +340,7 @@ namespace Constructor.Desk
                     ConfigHistoryManager.RestoreConnections(chapterBackups);
                 },
                 redo: () => RemoveFromAccessors(),
-                iconImage: группаУправления.IconImage
+                icon: группаУправления.IconImage
             );
         }
 
@@ -350,19 +350,19 @@ namespace Constructor.Desk
             var visualBackup = ConfigHistoryManager.BackupVisualPosition(this_);
             // A group that is not inside a panel has no position to restore, so no delete or
             // history command is made.
-            if (visualBackup.panel == null) return;
+            if (visualBackup.parentPanel == null) return;
 
-            var savedDependencies = ConfigHistoryManager.BackupInternalPanel(
+            var savedDependencies = ConfigHistoryManager.BackupInternalPanel<DeskControlGroupContext>(
                 spDependenciesContent.Children,
                 predicate: dcgc => dcgc.contextObject != null,
-                getSavedAccessors: dcgc =>
+                targetSelector: dcgc =>
                 {
                     if (dcgc.contextObject is DeskDirection dd) return dd.направление.ParentAccessorsList;
                     if (dcgc.contextObject is DeskZone dz) return dz.зона.ParentAccessorsList;
                     if (dcgc.contextObject is DeskChapter dc) return dc.раздел.ParentAccessorsList;
                     return null;
                 },
-                owner: this_);
+                currentThis: this_);
 
             // Accessors and connections are backed up before RemoveSelf, because RemoveSelf
             // empties ParentAccessorsList.
@@ -395,7 +395,7 @@ namespace Constructor.Desk
                     ClearContext();
                     UIHelpers.ClearProperties();
                 },
-                iconImage: группаУправления.IconImage
+                icon: группаУправления.IconImage
             );
         }
 
@@ -575,7 +575,7 @@ namespace Constructor.Desk
                         brMinimizingButton.Background = GetMinimizedBackgroundVal();
                         IsMinimized = false;
                     },
-                    iconImage: группаУправления.IconImage
+                    icon: группаУправления.IconImage
                 );
             }
         }

@@ -158,6 +158,7 @@ namespace Constructor.Desk
             Action actionUndo = () =>
             {
                 targetContext.ParentAccessor = oldParentAccessor;
+                Constructor.UIForms.ConfigHistoryManager.RestoreVisualPosition((parent, element, index));
                 if (oldParentAccessor is DeskDirection oldDir)
                 {
                     if (currentDataContext is DeskItems.ЗонаКонтроля z)
@@ -169,7 +170,6 @@ namespace Constructor.Desk
                     // direction so the restored tile is visible.
                     oldDir.IsMinimized = false;
                 }
-                Constructor.UIForms.ConfigHistoryManager.RestoreVisualPosition((parent, element, index));
                 targetContext.IsSelected = true;
             };
 

@@ -352,14 +352,14 @@ namespace Constructor.Desk
 
             ConfigHistoryManager.PlaceCommand(
                 $"удаления идентификатора №{идентификатор.ID}",
-                UndoAction: () =>
+                undo: () =>
                 {
                     ConfigHistoryManager.RestoreVisualPosition(visualBackup);
                     ConfigHistoryManager.RestoreInternalPanel(savedDependencies);
                     InvalidateCounters();
                     IsSelected = true;
                 },
-                RedoAction: () =>
+                redo: () =>
                 {
                     RemoveSelf();
                     ClearContext();
@@ -479,7 +479,7 @@ namespace Constructor.Desk
                     : $"групп управления ({addedContexts.Count} шт.)";
 
                 ConfigHistoryManager.PlaceCommand($"добавления {deskName} в идентификатор \"{идентификатор.DisplayName}\"", 
-                        UndoAction: () =>
+                        undo: () =>
                         {
                             // Удаление добавленных элементов
                             foreach (var dcg in addedContexts)
@@ -494,7 +494,7 @@ namespace Constructor.Desk
                             UIHelpers.ClearSelection();
 
                         },
-                        RedoAction: () =>
+                        redo: () =>
                         {
                             // Вернуть добавленные элементы
                             foreach (var dc in addedContexts)

@@ -116,7 +116,7 @@ namespace Constructor.Desk
             // Snapshot the panel and position before detaching so undo can reinsert the element
             // where it was; with no visual parent there is nothing to detach or record.
             var visualBackup = Constructor.UIForms.ConfigHistoryManager.BackupVisualPosition(targetContext);
-            if (visualBackup.parent == null) return;
+            if (visualBackup.parentPanel == null) return;
 
             // Capture the accessor and data context now, because RemoveSelf clears ParentAccessor
             // and the undo closure needs the original values.
@@ -134,10 +134,11 @@ namespace Constructor.Desk
                 $"отвязки {name} из идентификатора",
                 () =>
                 {
-                    // Undo reverses RemoveSelf: reattach the accessor, re-register it on the
-                    // group, refresh counters and expand the identifier, then put the element back
-                    // in its panel.
+                    // Undo reverses RemoveSelf: reattach the accessor, put the element back in
+                    // its panel, re-register it on the group, then refresh counters and expand
+                    // the identifier.
                     targetContext.ParentAccessor = oldParentAccessor;
+                    Constructor.UIForms.ConfigHistoryManager.RestoreVisualPosition(visualBackup);
                     if (oldParentAccessor is DeskID desk)
                     {
                         if (currentDataContext is Constructor.DeskItems.ГруппаУправления group)
@@ -145,7 +146,6 @@ namespace Constructor.Desk
                         desk.InvalidateCounters();
                         desk.IsMinimized = false;
                     }
-                    Constructor.UIForms.ConfigHistoryManager.RestoreVisualPosition(visualBackup);
                     targetContext.IsSelected = true;
                 },
                 () =>

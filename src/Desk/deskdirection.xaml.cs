@@ -413,17 +413,17 @@ namespace Constructor.Desk
             var visualBackup = ConfigHistoryManager.BackupVisualPosition(this);
             // A card with no visual parent is not on the desk. Nothing is deleted and no history
             // entry is placed.
-            if (visualBackup.parent == null) return;
+            if (visualBackup.parentPanel == null) return;
 
             var chapterBackups = ConfigHistoryManager.BackupConnections(направление.ParentAccessorsList, this);
 
-            var savedControlNodes = ConfigHistoryManager.BackupInternalPanel(
+            var savedControlNodes = ConfigHistoryManager.BackupInternalPanel<DeskContext>(
                 spControlNodesContent.Children,
                 dc => dc.device != null,
                 dc => (object)dc.device,
                 this);
 
-            var savedDependencies = ConfigHistoryManager.BackupInternalPanel(
+            var savedDependencies = ConfigHistoryManager.BackupInternalPanel<DeskDirectionContext>(
                 spDependenciesContent.Children,
                 ddc => ddc.zone != null,
                 ddc => (object)ddc.zone.зона.ParentAccessorsList,

@@ -23,6 +23,9 @@ namespace Constructor.PropertyIF
                 {
                     BoldFontSetter(Button, IsChecked);
                 }
+                // Markup sets Text past the CLR setter below, and the inherited DataContext is
+                // there only now, so the label is filled here.
+                TextRegion.Text = FieldNameHelper.GetLocalizedDisplayName(DataContext, (string)Text);
             };
         }
 

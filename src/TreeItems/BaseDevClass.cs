@@ -74,7 +74,7 @@ namespace Constructor.TreeItems
 			{
 				// The window is locked and dispatcher processing is turned off, so the partly
 				// restored tree is neither drawn nor reacts to events until it is whole.
-				WindowNativeMethods.LockWindow(mainWnd);
+				WindowDrawingControl.SuspendDrawing(mainWnd);
 				try
 				{
 					using (Dispatcher.CurrentDispatcher.DisableProcessing())
@@ -91,7 +91,7 @@ namespace Constructor.TreeItems
 				}
 				finally
 				{
-					WindowNativeMethods.UnlockWindow(mainWnd);
+					WindowDrawingControl.ResumeDrawing(mainWnd);
 				}
 			};
 

@@ -777,7 +777,19 @@ namespace Constructor.TreeItems {
     /// </summary>
     [System.ComponentModel.Description("m_текстКлапанТехВент")]
 [System.ComponentModel.DataAnnotations.Display(Name = "m_имяКлапанТехВент")]
-    ТехВент
+    ТехВент ,
+        /// <summary>
+    /// Двери этажом над дверью.
+    /// </summary>
+    [System.ComponentModel.Description("m_текстКлапанДвериЭтажомНадДверью")]
+[System.ComponentModel.DataAnnotations.Display(Name = "m_имяКлапанДвериЭтажомНадДверью")]
+    ДвериЭтажомНадДверью ,
+        /// <summary>
+    /// Двери этажом над проемом.
+    /// </summary>
+    [System.ComponentModel.Description("m_текстКлапанДвериЭтажомНадПроемом")]
+[System.ComponentModel.DataAnnotations.Display(Name = "m_имяКлапанДвериЭтажомНадПроемом")]
+    ДвериЭтажомНадПроемом
     }
     /// <summary>
     /// Перечисление типов Ключ.

@@ -190,7 +190,7 @@ namespace Constructor.TreeItems
         public void Save()
         {
             // Синхронизация полей реле дымоудаления с таймерами родительского клапана
-            if (Тип == ПеречислениеТипРеле.РелеДымоудаления && ParentAccessor != null && ParentAccessor is Клапан Кл)
+            if (Тип == ПеречислениеТипРеле.РелеДымоудаления && ParentAccessor is BaseValveContextClass valveContext && valveContext.ParentAccessor is Клапан Кл)
             {
                 bFlorHold = false;
                 if (Кл.Тип == ПеречислениеТипКлапана.Этажный)

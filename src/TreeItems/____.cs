@@ -275,7 +275,7 @@ namespace Constructor.TreeItems
 
             for (int i = 0; i < Items.Count; i++)
             {
-                SaveCfg.SaveRecursive(Items[i]);
+                SaveCfg.SaveRecursive((BaseTreeViewItemClass)Items[i]);
             }
             SaveCfg.CloseRootObject();
         }

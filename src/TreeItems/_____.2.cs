@@ -601,7 +601,7 @@ namespace Constructor.TreeItems
 			// before CloseRootObject.
 			for (int i = 0; i < Items.Count; i++)
 			{
-				SaveCfg.SaveRecursive(Items[i]);
+				SaveCfg.SaveRecursive((BaseTreeViewItemClass)Items[i]);
 			}
 			SaveCfg.CloseRootObject();
 

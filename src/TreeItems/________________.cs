@@ -108,6 +108,8 @@ namespace Constructor.TreeItems
         /// </summary>
         private void ChangeBlockType(ПеречислениеТипБДУ type)
         {
+            _тип = type;
+            oldtype = type;
             if (valves.Items.Count > 2 && valves.Items[2] is Клапан visValve)
                 visValve.Visibility = type == ПеречислениеТипБДУ.Этажный ? Visibility.Collapsed : Visibility.Visible;
 

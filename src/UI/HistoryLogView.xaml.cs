@@ -1,4 +1,3 @@
-using Constructor.Model;
 using Constructor.UIForms;
 using System;
 using System.Windows.Controls;

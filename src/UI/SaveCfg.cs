@@ -245,13 +245,13 @@ namespace Constructor.UI
             if (binSerialize == true)
             {
                 // Fields still pending means no child record was written, so they are written now,
-                // before the EOR byte that ends the record.
+                // before the КонецУзла byte that ends the record.
                 if (rootsstack.Peek() != null)
                 {
                     SaveParentRoot();
                 }
                 rootsstack.Pop();
-                writer.Write((byte)SerializeContextType.EOR);
+                writer.Write((byte)SerializeContextType.КонецУзла);
             }
             else
             {
@@ -575,7 +575,7 @@ namespace Constructor.UI
             bool result = true;
             if (binSerialize == false)
                 return true;
-            if (context.идентификатор.Тип == DeskItems.ПеречислениеТипИдентификатора.KeyTM)
+            if (context.идентификатор.Тип == DeskItems.ПеречислениеТипИдентификатора.Управление)
             {
                 // The key must be exactly 16 characters with no NUL. On failure the method returns
                 // at once, so the empty-identifier warning is not reported for that identifier.
@@ -598,7 +598,7 @@ namespace Constructor.UI
             for (int i = 0; i < shs.Items.Count; i++)
             {
                 TreeItems.Шлейф sh = shs.Items[i] as TreeItems.Шлейф;
-                if (sh != null && sh.Тип != TreeItems.ПеречислениеТипШлейфа.нет)
+                if (sh != null && sh.Тип != TreeItems.ПеречислениеТипШлейфа.Отключен)
                 {
                     CheckBaseDevAccessor(sh, false);
                 }
@@ -609,7 +609,7 @@ namespace Constructor.UI
             for (int i = 0; i < grl.Items.Count; i++)
             {
                 TreeItems.Реле rele = grl.Items[i] as TreeItems.Реле;
-                if (rele != null && rele.Тип != TreeItems.ПеречислениеТипРеле.нет)
+                if (rele != null && rele.Тип != TreeItems.ПеречислениеТипРеле.Отключен)
                 {
                     CheckBaseDevAccessor(rele, false);
                 }
@@ -621,7 +621,7 @@ namespace Constructor.UI
             for (int i = 0; i < keys.Items.Count; i++)
             {
                 TreeItems.Ключ key = keys.Items[i] as TreeItems.Ключ;
-                if (key != null && key.Тип != TreeItems.ПеречислениеТипКлюча.нет)
+                if (key != null && key.Тип != TreeItems.ПеречислениеТипКлюча.Отключен)
                 {
                     CheckBaseDevAccessor(key, false);
                 }
@@ -632,7 +632,7 @@ namespace Constructor.UI
             for (int i = 0; i < valves.Items.Count; i++)
             {
                 TreeItems.Клапан valve = valves.Items[i] as TreeItems.Клапан;
-                if (valve != null && valve.Тип != TreeItems.ПеречислениеТипКлапана.нет)
+                if (valve != null && valve.Тип != TreeItems.ПеречислениеТипКлапана.Отключен)
                 {
                     CheckBaseDevAccessor(valve, false);
                 }
@@ -640,14 +640,14 @@ namespace Constructor.UI
         }
         public static void CheckDeviceContext(TreeItems.Вход220В v220)
         {
-            if (v220.Тип != TreeItems.ПеречислениеТипВхода220В.нет)
+            if (v220.Тип != TreeItems.ПеречислениеТипВход220В.Отключен)
             {
                 CheckBaseDevAccessor(v220);
             }
         }
         public static void CheckDeviceContext(TreeItems.ВходАКБ vBat)
         {
-            if (vBat.Тип != TreeItems.ПеречислениеТипВходаАКБ.нет)
+            if (vBat.Тип != TreeItems.ПеречислениеТипВходАКБ.Отключен)
             {
                 CheckBaseDevAccessor(vBat);
             }
@@ -655,7 +655,7 @@ namespace Constructor.UI
 
         public static void CheckDeviceContext(TreeItems.Выход12В v12)
         {
-            if (v12.Тип != TreeItems.ПеречислениеТипВыхода12В.нет)
+            if (v12.Тип != TreeItems.ПеречислениеТипВыход12В.Отключен)
             {
                 CheckBaseDevAccessor(v12);
             }
@@ -663,21 +663,21 @@ namespace Constructor.UI
 
         public static void CheckDeviceContext(TreeItems.Тампер tamper)
         {
-            if (tamper.Тип != TreeItems.ПеречислениеТипТампера.нет)
+            if (tamper.Тип != TreeItems.ПеречислениеТипТампера.Отключен)
             {
                 CheckBaseDevAccessor(tamper);
             }
         }
         public static void CheckDeviceContext(TreeItems.Питание pow)
         {
-            if (pow.Тип != TreeItems.ПеречислениеТипПитания.нет)
+            if (pow.Тип != TreeItems.ПеречислениеТипПитание.Отключен)
             {
                 CheckBaseDevAccessor(pow);
             }
         }
         public static void CheckDeviceContext(TreeItems.ВТС vts)
         {
-            if (vts.Тип != TreeItems.ПеречислениеТипВТС.нет)
+            if (vts.Тип != TreeItems.ПеречислениеТипВТС.Отключен)
             {
                 CheckBaseDevAccessor(vts);
             }
@@ -685,7 +685,7 @@ namespace Constructor.UI
 
         /// <summary>
         /// If the line has devices, the line itself must be linked, and a missing link counts as an
-        /// error. Devices of type "нет" are skipped.
+        /// error. Devices of type "Отключен" are skipped.
         /// </summary>
         public static void CheckDeviceContext(TreeItems.АдреснаяЛиния al)
         {
@@ -695,7 +695,7 @@ namespace Constructor.UI
                 for (int i = 0; i < al.Items.Count; i++)
                 {
                     TreeItems.АдресныйИзвещатель извещатель = al.Items[i] as TreeItems.АдресныйИзвещатель;
-                    if (извещатель !=  null && извещатель.Тип != TreeItems.ПеречислениеТипАдресногоИзвещателя.нет)
+                    if (извещатель !=  null && извещатель.Тип != TreeItems.ПеречислениеТипАИ.Отключен)
                     {
                         CheckBaseDevAccessor(извещатель, false);
                     }
@@ -704,7 +704,7 @@ namespace Constructor.UI
         }
         public static void CheckDeviceContext(TreeItems.ПусковаяЦепь sts)
         {
-            if (sts.Тип != TreeItems.ПеречислениеТипПусковойЦепи.нет)
+            if (sts.Тип != TreeItems.ПеречислениеТипПЦ.Отключена)
             {
                 CheckBaseDevAccessor(sts);
             }
@@ -743,7 +743,7 @@ namespace Constructor.UI
             for (int i = 0; i < valves.Items.Count; i++)
             {
                 TreeItems.Клапан valve = valves.Items[i] as TreeItems.Клапан;
-                if (valve != null && valve.Тип != TreeItems.ПеречислениеТипКлапана.нет)
+                if (valve != null && valve.Тип != TreeItems.ПеречислениеТипКлапана.Отключен)
                 {
                     List<TreeItems.BaseValveContextClass> devices = new List<TreeItems.BaseValveContextClass>();
                     if (valve.Тип == TreeItems.ПеречислениеТипКлапана.ТехНагрев)
@@ -816,11 +816,11 @@ namespace Constructor.UI
 
         /// <summary>
         /// Only floor valves reach the run-time check. Other types return after the link check. A
-        /// zero run time is allowed for the non-executive tactic.
+        /// zero run time is allowed for the hold tactic (НаУдержание).
         /// </summary>
         public static void CheckDeviceContext(TreeItems.Клапан valve)
         {
-            if (valve.Тип != TreeItems.ПеречислениеТипКлапана.нет)
+            if (valve.Тип != TreeItems.ПеречислениеТипКлапана.Отключен)
             {
                 if (valve.IsEquipped == false)
                 {
@@ -829,7 +829,7 @@ namespace Constructor.UI
                     UIHelpers.AddInfoText(invalidMess + ("клапан: \"" + valve.ItemText) + "\" неукомплектован");
                 }
             }
-            if (valve.Тип != TreeItems.ПеречислениеТипКлапана.нет)
+            if (valve.Тип != TreeItems.ПеречислениеТипКлапана.Отключен)
             {
                 CheckBaseDevAccessor(valve, false);
                 String invalidMess = (String)Application.Current.Resources["m_имяПредупреждение"];
@@ -840,7 +840,7 @@ namespace Constructor.UI
                     default:
                         return;
                 }
-                if ((valve.ВремяРаботы == 0) && (valve.Тактика != TreeItems.ПеречислениеТактикиКлапана.Неисполнительный))
+                if ((valve.ВремяРаботы == 0) && (valve.Тактика != TreeItems.ПеречислениеТактикиКлапана.НаУдержание))
                 {
                     UIHelpers.AddInfoText(invalidMess + ("не задано время работы клапана: \"" + valve.ItemText) + "\"");
                     warn_counts++;

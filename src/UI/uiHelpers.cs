@@ -432,13 +432,13 @@ namespace Constructor.UI
                 // Остальные типы шлейфов (Пожарный, Охранный и т.д.) не разрешены
                 return false;
             }
-            else if (obj is Питание питание && питание.Тип != ПеречислениеТипПитания12В.Отключен && питание.ParentAccessor == null)
+            else if (obj is Питание питание && питание.Тип != ПеречислениеТипПитание.Отключен && питание.ParentAccessor == null)
                 return true;
-            else if (obj is Вход220В вход220в && вход220в.Тип != ПеречислениеТипВхода220В.Отключен && вход220в.ParentAccessor == null)
+            else if (obj is Вход220В вход220в && вход220в.Тип != ПеречислениеТипВход220В.Отключен && вход220в.ParentAccessor == null)
                 return true;
-            else if (obj is Выход12В выход12в && выход12в.Тип != ПеречислениеТипВыхода12В.Отключен && выход12в.ParentAccessor == null)
+            else if (obj is Выход12В выход12в && выход12в.Тип != ПеречислениеТипВыход12В.Отключен && выход12в.ParentAccessor == null)
                 return true;
-            else if (obj is ВходАКБ входАкб && входАкб.Тип != ПеречислениеТипВходаАКБ.Отключен && входАкб.ParentAccessor == null)
+            else if (obj is ВходАКБ входАкб && входАкб.Тип != ПеречислениеТипВходАКБ.Отключен && входАкб.ParentAccessor == null)
                 return true;
             else if (obj is ПусковаяЦепь пц && пц.Тип == ПеречислениеТипПЦ.Пожаротушение && пц.ParentAccessor == null)
                 return true;
@@ -491,7 +491,7 @@ namespace Constructor.UI
         /// <returns></returns>
         public static bool IsValidFirefightingByDirection(object obj)
         {
-            if (obj is ПусковаяЦепь пц && пц.Тип != ПеречислениеТипПЦ.Отключен && пц.ParentAccessor == null)
+            if (obj is ПусковаяЦепь пц && пц.Тип != ПеречислениеТипПЦ.Отключена && пц.ParentAccessor == null)
                 return true;
             return false;
         }
@@ -729,13 +729,13 @@ namespace Constructor.UI
             // purpose.
             if (deskDirection.направление.Тип == ПеречислениеТипыНаправлений.Пожаротушение 
                 || deskDirection.направление.Тип == ПеречислениеТипыНаправлений.Дымоудаление 
-                || deskDirection.направление.Тип == ПеречислениеТипыНаправлений.Отключен && deskDirection.направление.Назначение == ПеречислениеНазначениеНаправления.ПожарнаяCигнализация)
+                || deskDirection.направление.Тип == ПеречислениеТипыНаправлений.Оповещения && deskDirection.направление.Назначение == ПеречислениеНазначениеНаправления.ПожарнаяCигнализация)
                 return true;
             return false;
         }
         private static bool IsDirectionTypeAlarm(DeskDirection deskDirection)
         {
-            if (deskDirection.направление.Тип == ПеречислениеТипыНаправлений.Отключен && deskDirection.направление.Назначение == ПеречислениеНазначениеНаправления.ОхраннаяCигнализация)
+            if (deskDirection.направление.Тип == ПеречислениеТипыНаправлений.Оповещения && deskDirection.направление.Назначение == ПеречислениеНазначениеНаправления.ОхраннаяCигнализация)
                 return true;
             return false;
         }
@@ -855,7 +855,7 @@ namespace Constructor.UI
                 {
                     case ПеречислениеТипРаздела.РазделПС:
                         // Если родитель уже привязан - запрещаем дополнительные привязки
-                        if (alldirs[i].направление.Тип != ПеречислениеТипыНаправлений.Отключен ||
+                        if (alldirs[i].направление.Тип != ПеречислениеТипыНаправлений.Оповещения ||
                             alldirs[i].направление.Назначение != ПеречислениеНазначениеНаправления.ПожарнаяCигнализация ||
                             IsHasParent(alldirs[i], deskChapter.раздел.Тип))
                             break;
@@ -864,7 +864,7 @@ namespace Constructor.UI
                     case ПеречислениеТипРаздела.РазделОС:
                         // Если родитель уже привязан - запрещаем дополнительные привязки
                         if (IsHasParent(alldirs[i], deskChapter.раздел.Тип)) break;
-                        if (alldirs[i].направление.Тип != ПеречислениеТипыНаправлений.Отключен ||
+                        if (alldirs[i].направление.Тип != ПеречислениеТипыНаправлений.Оповещения ||
                             alldirs[i].направление.Назначение != ПеречислениеНазначениеНаправления.ОхраннаяCигнализация)
                             break;
                         lst.Add(alldirs[i]);
@@ -880,7 +880,7 @@ namespace Constructor.UI
                     case ПеречислениеТипРаздела.РазделДымоудаления:
                         // Если родитель уже привязан - запрещаем дополнительные привязки
                         if (IsHasParent(alldirs[i], deskChapter.раздел.Тип)) break;
-                        if ((alldirs[i].направление.Тип == ПеречислениеТипыНаправлений.Отключен &&
+                        if ((alldirs[i].направление.Тип == ПеречислениеТипыНаправлений.Оповещения &&
                              alldirs[i].направление.Назначение == ПеречислениеНазначениеНаправления.ПожарнаяCигнализация)
                             || alldirs[i].направление.Тип == ПеречислениеТипыНаправлений.Дымоудаление)
                         {
@@ -892,7 +892,7 @@ namespace Constructor.UI
                                     // direction passes only with the ТехЭтаж option.
                                     if (alldirs[i].направление.ОпцииДУ == ПеречислениеОпцииДУ.ТехЭтаж &&
                                         alldirs[i].направление.Тип == ПеречислениеТипыНаправлений.Дымоудаление ||
-                                        alldirs[i].направление.Тип == ПеречислениеТипыНаправлений.Отключен)
+                                        alldirs[i].направление.Тип == ПеречислениеТипыНаправлений.Оповещения)
                                         lst.Add(alldirs[i]);
                                     break;
                                 case AddFromDeskChapterFilters.AddToFlors:
@@ -922,7 +922,7 @@ namespace Constructor.UI
                     // && binds tighter than ||, so each line pairs a relay tactic with a valve
                     // type. Heating and ventilation also require the matching filter. An allowed
                     // pair still needs the relay to be Visible.
-                    if (реле.Тду == ПеречислениеТактикиРелеДУ.Отключена && accessorObject.Тип == ПеречислениеТипКлапана.Этажный ||
+                    if (реле.Тду == ПеречислениеТактикиРелеДУ.Клапан && accessorObject.Тип == ПеречислениеТипКлапана.Этажный ||
                         реле.Тду == ПеречислениеТактикиРелеДУ.ГлКлапан && (accessorObject.Тип == ПеречислениеТипКлапана.ТехВытяжной || accessorObject.Тип == ПеречислениеТипКлапана.ТехПриточный) ||
                         реле.Тду == ПеречислениеТактикиРелеДУ.Нагрев && accessorObject.Тип == ПеречислениеТипКлапана.ТехНагрев && filter == AddFromValveFilters.AddToHeatCtrl ||
                         реле.Тду == ПеречислениеТактикиРелеДУ.Вент && accessorObject.Тип == ПеречислениеТипКлапана.ТехВент && filter == AddFromValveFilters.AddToVentilationCtrl)
@@ -941,7 +941,7 @@ namespace Constructor.UI
             {
                 if (ключ.Тип == type)
                 {
-                    if (ключ.Тду == ПеречислениеТактикиКлючДУ.Отключена && accessorObject.Тип == ПеречислениеТипКлапана.Этажный ||
+                    if (ключ.Тду == ПеречислениеТактикиКлючДУ.Клапан && accessorObject.Тип == ПеречислениеТипКлапана.Этажный ||
                         ключ.Тду == ПеречислениеТактикиКлючДУ.ГлКлапан && (accessorObject.Тип == ПеречислениеТипКлапана.ТехВытяжной || accessorObject.Тип == ПеречислениеТипКлапана.ТехПриточный) ||
                         ключ.Тду == ПеречислениеТактикиКлючДУ.Нагрев && accessorObject.Тип == ПеречислениеТипКлапана.ТехНагрев && filter == AddFromValveFilters.AddToHeatCtrl ||
                         ключ.Тду == ПеречислениеТактикиКлючДУ.Вент && accessorObject.Тип == ПеречислениеТипКлапана.ТехВент && filter == AddFromValveFilters.AddToVentilationCtrl)
@@ -1043,7 +1043,7 @@ namespace Constructor.UI
                 // fire-type directions, and security zones only to security-alarm directions.
                 // Zones already bound to this direction are excluded.
                 if (allalist[i].зона.Тип == ПеречислениеТипыЗонКонтроля.Технологическая ||
-                    IsDirectionTypeFire(accessorObject) && allalist[i].зона.Тип == ПеречислениеТипыЗонКонтроля.Отключена ||
+                    IsDirectionTypeFire(accessorObject) && allalist[i].зона.Тип == ПеречислениеТипыЗонКонтроля.Пожарная ||
                     IsDirectionTypeAlarm(accessorObject) && allalist[i].зона.Тип == ПеречислениеТипыЗонКонтроля.Охранная
                     )
                     if (!IsChildOfAccessor(accessorObject, allalist[i]))

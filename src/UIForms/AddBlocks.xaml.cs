@@ -13,6 +13,12 @@ namespace Constructor.UIForms
     public partial class AddBlocks : Window
     {
         /// <summary>
+        /// Block counts set by OK. x:Name inside Window.Resources makes no field, so the
+        /// resource is looked up by its key.
+        /// </summary>
+        internal BaseAddFormsClass Values => (BaseAddFormsClass)Resources["Values"];
+
+        /// <summary>
         /// Devices still free on the selected panel, set on selection as 64 minus its existing
         /// children.
         /// </summary>

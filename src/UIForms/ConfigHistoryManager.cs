@@ -175,18 +175,18 @@ namespace Constructor.UIForms
         /// <summary>
         /// Записывает действие в историю (undo/redo).
         /// </summary>
-        /// <param name="actionIcon">Иконка действия (из ресурсов).</param>
+        /// <param name="icon">Иконка действия (из ресурсов).</param>
         /// <param name="description">Описание команды (для debug).</param>
-        /// <param name="undoAction">Функция отмены.</param>
-        /// <param name="redoAction">Функция повтора.</param>
-        public static void PlaceCommand(string description, Action undoAction, Action redoAction, ImageSource actionIcon = null)
+        /// <param name="undo">Функция отмены.</param>
+        /// <param name="redo">Функция повтора.</param>
+        public static void PlaceCommand(string description, Action undo, Action redo, ImageSource icon = null)
         {
             // Checked before the icon lookup and before the list is touched, so commands issued
             // during undo or redo leave both lists unchanged.
             if (_isHistoryDisabled) return;
 
-            // Вычисляем значение для actionIcon
-            ImageSource effectiveIcon = actionIcon;
+            // Вычисляем значение для icon
+            ImageSource effectiveIcon = icon;
 
             // The fallback icon is used only when the resource key exists and its value is an
             // Image. Otherwise the entry keeps a null icon.
@@ -200,7 +200,7 @@ namespace Constructor.UIForms
             }
 
             // Создаем и добавляем элемент
-            var item = new HistoryItem(description, undoAction, redoAction, effectiveIcon);
+            var item = new HistoryItem(description, undo, redo, effectiveIcon);
             // The newest entry goes to index 0, which is the position MarkAsSaved and IsModified
             // compare the marker against.
             UndoList.Insert(0, item);
@@ -626,20 +626,20 @@ namespace Constructor.UIForms
         {
             PlaceCommand(
                 description,
-                undoAction: () =>
+                undo: () =>
                 {
                     // Отмена добавления = Убираем корневой элемент со вкладки
                     if (visualBackup.parentPanel != null)
                         visualBackup.parentPanel.Children.Remove(visualBackup.element);
                 },
-                redoAction: () =>
+                redo: () =>
                 {
                     // Повтор добавления = Возвращаем корневой элемент на вкладку
                     RestoreVisualPosition(visualBackup);
                     // The tab is shown only after the element has been reattached.
                     showTabAction?.Invoke();
                 },
-                actionIcon: icon
+                icon: icon
             );
         }
 

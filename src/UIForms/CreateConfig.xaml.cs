@@ -10,6 +10,12 @@ namespace Constructor.UIForms
 {
     public partial class CreateConfig : Window
     {
+        /// <summary>
+        /// Block counts set by OK. x:Name inside Window.Resources makes no field, so the
+        /// resource is looked up by its key.
+        /// </summary>
+        internal BaseAddFormsClass Values => (BaseAddFormsClass)Resources["Values"];
+
         private void TextInitializer()
         {
             nudППК.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяППК"]);

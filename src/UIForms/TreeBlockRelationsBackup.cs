@@ -18,10 +18,10 @@ namespace Constructor.UIForms
         /// Each pair is a device and the object it was bound to, in binding order, so restore can
         /// replay them in sequence.
         /// </summary>
-        private System.Collections.Generic.List<(BaseDevContextClass, object)> _deviceRelations =
-            new System.Collections.Generic.List<(BaseDevContextClass, object)>();
+        private System.Collections.Generic.List<(BaseDevContextClass device, object oldParent)> _deviceRelations =
+            new System.Collections.Generic.List<(BaseDevContextClass device, object oldParent)>();
         // Последовательность привязки для каждого устройства
-        public System.Collections.Generic.List<(BaseDevContextClass, object)> DeviceRelations
+        public System.Collections.Generic.List<(BaseDevContextClass device, object oldParent)> DeviceRelations
         {
             get { return _deviceRelations; }
             set { _deviceRelations = value; }

@@ -239,10 +239,10 @@ namespace Constructor.UIForms
 
                     info.Header = FileHelper.ReadStruct<FirmwareHeader>(stream);
 
-                    // The signature is compared with Contains after trailing NULs are trimmed, so
-                    // extra text in the 14-byte field is accepted.
+                    // The 14-byte field holds the first 14 characters of the signature text, so
+                    // those are compared, after trailing NULs are trimmed.
                     string sigStr = Encoding.ASCII.GetString(info.Header.Signature).TrimEnd('\0');
-                    if (!sigStr.Contains("BratadorUpd_v2.00")) return Error(info, "Неверная сигнатура");
+                    if (!sigStr.Contains("BratadorUpd_v2")) return Error(info, "Неверная сигнатура");
 
                     // Buffer sizes come straight from the header. A header size larger than the
                     // file leaves the remaining bytes zero, and the CRC check below then rejects

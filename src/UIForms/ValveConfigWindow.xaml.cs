@@ -92,7 +92,7 @@ namespace Constructor.UIForms
             {
                 // Disabled valves are left out of the duplicate check, and BtnSave_Click also
                 // skips binding them.
-                if (proxy.Тип == ПеречислениеТипКлапана.Выключен) continue;
+                if (proxy.Тип == ПеречислениеТипКлапана.Отключен) continue;
 
                 // Only the slots used by the valve type are checked. Heating and ventilation types
                 // use a single key; other types use the open key and both loops, plus the close
@@ -154,7 +154,7 @@ namespace Constructor.UIForms
             {
                 var v = proxy.OriginalValve;
                 // Disabled valves keep the empty slots left by step 1.
-                if (v.Тип == ПеречислениеТипКлапана.Выключен) continue;
+                if (v.Тип == ПеречислениеТипКлапана.Отключен) continue;
 
                 v.ChangeAccessorData(v.КлючРелеОткр, proxy.KeyOpen as BaseDevContextClass);
                 v.ChangeAccessorData(v.КлючРелеЗакр, proxy.KeyClose as BaseDevContextClass);
@@ -169,7 +169,7 @@ namespace Constructor.UIForms
             {
                 foreach (var v in _originalValves)
                 {
-                    if (v.Тип == ПеречислениеТипКлапана.Выключен) continue;
+                    if (v.Тип == ПеречислениеТипКлапана.Отключен) continue;
 
                     if (v.ШСОткр.Tag is Шлейф shOpen)
                     {
@@ -187,7 +187,7 @@ namespace Constructor.UIForms
                     if (v.КлючРелеОткр.Tag is Ключ kOpen)
                     {
                         kOpen.Тип = ПеречислениеТипКлюча.КлючДымоудаления;
-                        kOpen.Тду = isTech ? ПеречислениеТактикиКлючДУ.ТехЗадымление : ПеречислениеТактикиКлючДУ.Задымление;
+                        kOpen.Тду = isTech ? ПеречислениеТактикиКлючДУ.ГлКлапан : ПеречислениеТактикиКлючДУ.Клапан;
                         // With the hold tactic the key set above is switched off again, while its
                         // smoke-exhaust tactic stays set.
                         if (v.Тактика == ПеречислениеТактикиКлапана.НаУдержание) kOpen.Тип = ПеречислениеТипКлюча.Отключен;
@@ -195,7 +195,7 @@ namespace Constructor.UIForms
                     if (v.КлючРелеЗакр.Tag is Ключ kClose)
                     {
                         kClose.Тип = ПеречислениеТипКлюча.КлючДымоудаления;
-                        kClose.Тду = isTech ? ПеречислениеТактикиКлючДУ.ТехЗадымление : ПеречислениеТактикиКлючДУ.Задымление;
+                        kClose.Тду = isTech ? ПеречислениеТактикиКлючДУ.ГлКлапан : ПеречислениеТактикиКлючДУ.Клапан;
                         if (v.Тактика == ПеречислениеТактикиКлапана.НаУдержание) kClose.Тип = ПеречислениеТипКлюча.Отключен;
                     }
                     if (v.КлючРеле22Вент.Tag is Ключ kVent)
