@@ -698,7 +698,7 @@ namespace Constructor
 
             ThreadSafe(delegate 
             {  
-                UpdateDeviceAccessForm(discActive);
+                UpdateDeviceAccessForm(!discActive);
             });
         }
         
