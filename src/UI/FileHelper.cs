@@ -1,4 +1,5 @@
 using Constructor.TreeItems;
+using Constructor.USB;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -79,15 +80,7 @@ namespace Constructor.UI
         /// </summary>
         public static T ByteArrayToStructure<T>(byte[] data) where T : struct
         {
-            GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
-            try
-            {
-                return (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
-            }
-            finally
-            {
-                handle.Free();
-            }
+            return data.ToStructure<T>();
         }
 
         /// <summary>
