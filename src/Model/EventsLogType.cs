@@ -1,9 +1,8 @@
 namespace Constructor.Model
 {
     /// <summary>
-    /// Event codes of the device's event log (the low 12 bits of a record's type field). The
-    /// numbers are the device firmware's contract; the code does not fix them. 0xFFF is an erased
-    /// record, read from memory that was never written.
+    /// Event codes of the device's event log (the low 12 bits of a record's type field), as the
+    /// device writes them. 0xFFF is an erased record, read from memory that was never written.
     /// </summary>
     public enum EventsLogType
     {

@@ -14,7 +14,7 @@ namespace Constructor.UI
     }
 
     /// <summary>
-    /// Что добавляется в группу управления. The desk card passes Zones or
+    /// What is added to a control group. The desk card passes Zones or
     /// DirectionsOrGroupControlChapters and UIHelpers filters by AddToZones or AddToDirections,
     /// so each pair is one value.
     /// </summary>
@@ -37,7 +37,7 @@ namespace Constructor.UI
     }
 
     /// <summary>
-    /// Что добавляется в направление. AddToDependencies adds zones, which AddFromDesk lists
+    /// What is added to a direction. AddToDependencies adds zones, which AddFromDesk lists
     /// under None, so the two are one value.
     /// </summary>
     public enum AddFromDeskDirectionFilters

@@ -28,8 +28,7 @@ namespace Constructor.UI
         }
 
         /// <summary>
-        /// The number of used bits; the image stores it in the size byte before the word (the code
-        /// does not fix whether that byte counts bits or values, bits were chosen).
+        /// The number of used bits; the image stores it in the size byte before the word.
         /// </summary>
         public int Count { get { return count; } }
 
@@ -77,9 +76,8 @@ namespace Constructor.UI
 
         /// <summary>
         /// An enum takes the bit length of its largest defined value, at least one bit. The width
-        /// depends only on the type, so both sides agree; the code does not fix the rule, and the
-        /// narrowest width was chosen. A new member past a power of two widens the field and shifts
-        /// every field packed after it.
+        /// depends only on the type, so Pack and Unpack agree. A new member past a power of two widens
+        /// the field and shifts every field packed after it.
         /// </summary>
         private static int EnumWidth(Type type)
         {

@@ -8,8 +8,8 @@ namespace Constructor.UI {
     /// </summary>
     /// <remarks>
     /// Each member's byte value is the record type code in the binary image sent to the device,
-    /// so the table below is the device firmware's contract; the code does not fix it, and this
-    /// order was chosen: parser sentinels, the configuration, tree records, desk records, desk
+    /// and the device reads each record by that code. The members run in this order: parser
+    /// sentinels, the configuration, tree records, desk records, desk
     /// containers, desk entries. Values must run 0, 1, 2… in declaration order with no gaps or
     /// aliases (LoadCfg.GetSerializeContentType turns a list position into the value). The names
     /// are the text-file headers, so they carry no underscores or spaces.

@@ -85,7 +85,7 @@ namespace Constructor.UI
 
         /// <summary>
         /// CRC-16/MODBUS: polynomial 0x8005 reflected (0xA001), initial value 0xFFFF, no final XOR.
-        /// The device firmware's contract; the code does not fix it, so this standard CRC was chosen.
+        /// UsbCfgHeader carries it for the unpadded configuration image, and the device checks it.
         /// </summary>
         public static ushort CaclCRC16(byte[] data)
         {

@@ -5,7 +5,7 @@ using System.Windows.Media;
 namespace Constructor.UI
 {
     /// <summary>
-    /// Картинки из ресурсов приложения (src/Resources/Images.xaml).
+    /// Images from the application resources (src/Resources/Images.xaml).
     /// </summary>
     public static class ImageHelper
     {

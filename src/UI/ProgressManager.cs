@@ -7,7 +7,7 @@ using Constructor.UIForms;
 namespace Constructor.UI
 {
     /// <summary>
-    /// Окно прогресса для долгих операций. The callers do their work on the UI thread and block it,
+    /// Progress window for long operations. The callers do their work on the UI thread and block it,
     /// so the window runs on its own STA thread with its own Dispatcher and keeps repainting;
     /// ProgressWindow.UpdateProgress marshals onto that Dispatcher.
     /// </summary>

@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace Constructor.USB
 {
     /// <summary>
-    /// The device firmware's contract for the USB link. None of these values can be read from the
-    /// program's code; they were chosen once, here, and the firmware must use the same ones.
+    /// What the device firmware expects on the USB link: its USB identity, the report ids and size,
+    /// the host-side waits and the number of input reports the HID driver holds.
     /// </summary>
     internal static class FirmwareContract
     {

@@ -84,7 +84,10 @@ namespace DockWExtension
             return horizontal ? (DefinitionBase)grid.ColumnDefinitions.Last() : grid.RowDefinitions.Last();
         }
 
-        /// <summary>Collapses or restores a pane and, up the tree, each group whose visible children changed.</summary>
+        /// <summary>
+        /// Collapses (to size 0) or restores (to the saved size) a pane and, up the tree, each group whose
+        /// visible children changed; a splitter shows only while its child and the child before it are visible.
+        /// </summary>
         internal static void Refresh(LayoutContainer container)
         {
             for (; container.Owner != null; container = container.Owner)
@@ -95,11 +98,13 @@ namespace DockWExtension
                 if (empty == (container.View.Visibility == Visibility.Collapsed)) return;
 
                 container.View.Visibility = empty ? Visibility.Collapsed : Visibility.Visible;
-                if (container.Splitter != null) container.Splitter.Visibility = container.View.Visibility;
-                var size = container.Saved;
+                var siblings = container.Owner.Children.Cast<LayoutContainer>().ToList();
+                for (int i = 1; i < siblings.Count; i++)
+                    siblings[i].Splitter.Visibility = siblings[i - 1].View.Visibility == Visibility.Visible
+                        ? siblings[i].View.Visibility : Visibility.Collapsed;
                 var column = container.Cell as ColumnDefinition;
-                if (column != null) { container.Saved = column.Width; column.Width = size; }
-                else { var row = (RowDefinition)container.Cell; container.Saved = row.Height; row.Height = size; }
+                if (column != null) { if (empty) container.Saved = column.Width; column.Width = empty ? new GridLength(0) : container.Saved; }
+                else { var row = (RowDefinition)container.Cell; if (empty) container.Saved = row.Height; row.Height = empty ? new GridLength(0) : container.Saved; }
             }
         }
     }

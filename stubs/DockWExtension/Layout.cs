@@ -14,7 +14,7 @@ namespace DockWExtension.Layout
         internal FrameworkElement View;     // what DockingManager built for it
         internal DefinitionBase Cell;       // its column or row in the owner's grid
         internal UIElement Splitter;        // the splitter before it in the owner's grid
-        internal GridLength Saved = new GridLength(0);  // swapped with the cell size while collapsed
+        internal GridLength Saved = new GridLength(0);  // the cell size to restore after a collapse
     }
 
     [ContentProperty("Children")]

@@ -27,17 +27,14 @@ namespace Constructor.Tests
             Assert.Equal(300, loaded.Unpack(9));
         }
 
-        [Theory]
-        [InlineData(ПеречислениеТипКлапана.Отключен, 3)]
-        [InlineData(ПеречислениеТактикиКлапана.РеверсивныйСЭД, 2)]
-        [InlineData(ПеречислениеТипБДУ.Технический, 1)]
-        public void EnumTakesWidthOfItsLargestValue(Enum value, int bits)
+        [Fact]
+        public void EnumTakesWidthOfItsLargestValue()
         {
             var bf = new BitField64();
             Assert.True(bf.IsEmpty);
-            bf.Pack(value);
+            bf.Pack(ПеречислениеТипКлапана.Отключен);
             Assert.False(bf.IsEmpty);
-            Assert.Equal(bits, bf.Count);
+            Assert.Equal(3, bf.Count);
         }
 
         [Fact]

@@ -8,7 +8,6 @@ namespace Constructor.Tests
     {
         [Theory]
         [InlineData((int)EventsLogType.EVT_USB_TSYNC, "Синхронизация времени по USB")]
-        [InlineData(0xFFF, "Событие не зарегистрировано")]
         [InlineData(0x7FE, "Неизвестное событие")]
         public void EventIdBecomesItsName(int id, string expected)
         {

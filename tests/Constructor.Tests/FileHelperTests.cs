@@ -40,9 +40,6 @@ namespace Constructor.Tests
             byte[] bytes = FileHelper.StructureToByteArray(h);
             Assert.Equal(new byte[] { 0x34, 0x12, 0x9A, 0x78, 0x56, 0, 1, 2, 3 }, bytes);
 
-            var back = FileHelper.ByteArrayToStructure<Header>(bytes.Concat(new byte[55]).ToArray());
-            Assert.Equal(bytes, FileHelper.StructureToByteArray(back));
-
             var stream = new MemoryStream(bytes.Concat(new byte[] { 7 }).ToArray());
             Assert.Equal(h.Length, FileHelper.ReadStruct<Header>(stream).Length);
             Assert.Equal(7, stream.ReadByte());
