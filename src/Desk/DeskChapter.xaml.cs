@@ -204,8 +204,7 @@ namespace Constructor.Desk
         }
         public bool CanMaximized()
         {
-            // True when at least one of the three panels has a child. An empty section cannot be
-            // expanded.
+            // True when at least one of the three panels has a child.
             return !(spDirectionsContent.Children.Count == 0 &&
                 spFlorsContent.Children.Count == 0 &&
                 spTechFlorsContent.Children.Count == 0);
@@ -275,7 +274,7 @@ namespace Constructor.Desk
         }
         Brush GetMinimizedBackgroundVal()
         {
-            // An empty section gets a grey collapse button to show it has nothing to expand.
+            // An empty section gets a grey collapse button to show it has no children.
             if (!CanMaximized())
                 return Brushes.LightGray;
             return Brushes.White;
@@ -703,11 +702,9 @@ namespace Constructor.Desk
         {
             // The click is marked handled so it stops at the button.
             e.Handled = true;
-            // An expanded section always collapses. A collapsed one expands only if it has
-            // children, and otherwise it is just selected.
-            if (!IsMinimized) IsMinimized = true;
-            else if (CanMaximized()) IsMinimized = false;
-            else IsSelected = true;
+            // An expanded section collapses and a collapsed one expands, an empty one too, so its
+            // "+" buttons can be reached.
+            IsMinimized = !IsMinimized;
         }
     }
 }

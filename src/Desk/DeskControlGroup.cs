@@ -587,22 +587,14 @@ namespace Constructor.Desk
         }
 
         /// <summary>
-        /// An expanded group collapses. A collapsed group expands only when it has children;
-        /// otherwise it is just selected.
+        /// An expanded group collapses and a collapsed one expands, an empty one too, so its "+"
+        /// button can be reached.
         /// </summary>
         private void BtSizingContent_Click(object sender, MouseButtonEventArgs e)
         {
             e.Handled = true;
             // e.Handled keeps the click from reaching the surrounding field.
-            if (!IsMinimized)
-            {
-                IsMinimized = true;
-                return;
-            }
-            if (CanMaximized())
-                IsMinimized = false;
-            else
-                IsSelected = true;
+            IsMinimized = !IsMinimized;
         }
     }
 }

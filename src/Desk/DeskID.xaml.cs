@@ -216,7 +216,7 @@ namespace Constructor.Desk
 
 
         /// <summary>
-        /// Expanding makes sense only when at least one group is attached.
+        /// True when at least one group is attached.
         /// </summary>
         public bool CanMaximized()
         {
@@ -298,7 +298,7 @@ namespace Constructor.Desk
         }
 
         /// <summary>
-        /// Hover highlighting is suppressed when there is nothing to expand.
+        /// Hover highlighting is suppressed while no group is attached.
         /// </summary>
         private void Border_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -523,27 +523,13 @@ namespace Constructor.Desk
         }
 
         /// <summary>
-        /// Handled so the click does not bubble to parent desk handlers; an empty list cannot
-        /// expand, so the click just selects.
+        /// Handled so the click does not bubble to parent desk handlers; the click folds or
+        /// unfolds the identifier, an empty one too, so its "Добавить" button can be reached.
         /// </summary>
         private void BtSizingContent_Click(object sender, MouseButtonEventArgs e)
         {
             e.Handled = true;
-            if (!IsMinimized)
-            {
-                IsMinimized = true;
-            }
-            else
-            {
-                if (CanMaximized())
-                {
-                    IsMinimized = false;
-                }
-                else
-                {
-                    IsSelected = true;
-                }
-            }
+            IsMinimized = !IsMinimized;
         }
 
         /// <summary>

@@ -352,10 +352,11 @@ namespace Constructor.Desk
                     $"привязки {name} к зоне контроля \"{targetZone.зона.DisplayName}\"",
                     () =>
                     {
-                        // Undo removes the same DeskContext objects, and redo puts those objects
-                        // back and links their devices to this zone again.
+                        // Undo removes whatever tile of this zone holds each added device, which
+                        // may be a new one from an undone block delete. Redo puts the original
+                        // DeskContext objects back and links their devices to this zone again.
                         foreach (var dc in addedContexts)
-                            dc.RemoveSelf();
+                            targetZone.RemoveContextDevice(dc.device);
                         targetZone.InvalidateCounters();
                         targetZone.brMinimizingButton.Background = targetZone.GetMinimizedBackgroundVal();
                         UIHelpers.ClearSelection();

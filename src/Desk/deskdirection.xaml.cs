@@ -181,7 +181,7 @@ namespace Constructor.Desk
         }
         public bool CanMaximized()
         {
-            // The card can expand only if at least one of its two lists has items.
+            // True when at least one of the card's two lists has items.
             return (spControlNodesContent.Children.Count != 0) || (spDependenciesContent.Children.Count != 0);
         }
         public void RemoveContextDevice(BaseDevContextClass bdcc)
@@ -296,15 +296,17 @@ namespace Constructor.Desk
                 ConfigHistoryManager.PlaceCommand($"добавления {description} в направление №{targetDirection.направление.DirectionID}",
                     undo: () =>
                     {
+                        // Removes whatever tile of this card holds each added device, which may be
+                        // a new one from an undone block delete.
                         foreach (var ctx in addedContexts)
-                            ctx.RemoveSelf();
+                            targetDirection.RemoveContextDevice(ctx.device);
                         targetDirection.InvalidateCounters();
                         UIHelpers.ClearSelection();
                     },
                     redo: () =>
                     {
-                        // Redo reinserts the same context objects that undo removed. It does not
-                        // build new ones, so the device must point back at this card again.
+                        // Redo reinserts the context objects the add created. It does not build
+                        // new ones, so the device must point back at this card again.
                         foreach (var ctx in addedContexts)
                         {
                             if (ctx.device != null)
@@ -332,7 +334,7 @@ namespace Constructor.Desk
         private void Border_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var isVal = (bool)e.NewValue;
-            // With nothing to expand, hovering never shows the highlighted brush.
+            // With both lists empty, hovering never shows the highlighted brush.
             if (!CanMaximized())
                 isVal = false;
 
@@ -567,19 +569,13 @@ namespace Constructor.Desk
             tbНаименование.Focus();
         }
         /// <summary>
-        /// The event is marked handled so the click does not bubble to the card. Expanding happens
-        /// only when there is content; otherwise the click just selects the card.
+        /// The event is marked handled so the click does not bubble to the card. The click folds
+        /// or unfolds the card, an empty one too, so its "+" buttons can be reached.
         /// </summary>
         private void BtSizingContent_Click(object sender, MouseButtonEventArgs e)
         {
             e.Handled = true;
-            if (!IsMinimized)
-                IsMinimized = true;
-            else
-            {
-                if (CanMaximized()) IsMinimized = false;
-                else IsSelected = true;
-            }
+            IsMinimized = !IsMinimized;
         }
     }
 }

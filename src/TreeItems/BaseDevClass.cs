@@ -49,7 +49,7 @@ namespace Constructor.TreeItems
 		// removeAction — делегат, содержащий всю логику удаления (обычное удаление + настройка нового состояния)
 		// при undo = останов: обновление иерархии,
 		// при undo = пуск: полное обновление состояния в идентичное состоянию перед removeAction
-		public void ExecuteBlockDeleteWorkflow(System.Action removeAction, Constructor.UIForms.IDeepBlockSnapshot deepSnapshot = null)
+		public void ExecuteBlockDeleteWorkflow(System.Action removeAction, params Constructor.UIForms.IDeepBlockSnapshot[] deepSnapshots)
 		{
 			// A block with no parent is not in the tree, so no delete and no undo entry are
 			// recorded.
@@ -80,10 +80,11 @@ namespace Constructor.TreeItems
 					using (Dispatcher.CurrentDispatcher.DisableProcessing())
 					{
 						Constructor.UIForms.ConfigHistoryManager.RestoreTreeBlockRelations(treeBackup);
-						// The tree relations go back first and the deep snapshot second, because
-						// the snapshot expects the blocks to be in place.
-						if (deepSnapshot != null)
-							deepSnapshot.Restore();
+						// The tree relations go back first and the deep snapshots second, because
+						// the snapshots expect the blocks to be in place.
+						if (deepSnapshots != null)
+							foreach (var deepSnapshot in deepSnapshots)
+								deepSnapshot.Restore();
                         mainWnd.mainTree.IsSelected = true;
 						mainWnd.mainTree.Show();
 						mainWnd.UpdateRibbonButtonsEnabling();

@@ -684,12 +684,11 @@ namespace Constructor.TreeItems
              "очистки " + deviceText + " с адресной линии",
              () =>
              {
-                // Restore in reverse capture order so each device goes back at an index valid at
-                // that moment; lower indices are reinserted last and push later ones into place.
-                // Example: devices captured at 1 and 3 on a 5-item line leave 3 items; reinserting
-                // index 3 first lands at the end (Min(3,3)), then index 1 shifts it to position 3
-                // again.
-                for (int i = deletedBackups.Count - 1; i >= 0; i--)
+                // Restore in ascending capture order, so every item before a device's old index is
+                // already back in place when that device is reinserted.
+                // Example: [F0,B1,F2,B3] (F free, B bound) is cleared to [B1,B3]; F0 goes back at 0
+                // and then F2 at 2, giving [F0,B1,F2,B3] again.
+                for (int i = 0; i < deletedBackups.Count; i++)
                 {
                    var item = deletedBackups[i];
                    var v = item.Device;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
@@ -454,7 +455,9 @@ namespace Constructor.TreeItems
 
         private void MiDelete_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            ExecuteBlockDeleteWorkflow(() => RemoveSelf(), null);
+            // Removing the panel clears the valve slots of every smoke-removal block under it, so
+            // each of those blocks is snapshotted for undo.
+            ExecuteBlockDeleteWorkflow(() => RemoveSelf(), Items.OfType<БлокДымоудаления>().Select(b => new БлокДымоудаления.BduFullSnapshot(b)).ToArray());
         }
 
         private void АдреснаяЛиния_ContextMenuOpening(object sender, ContextMenuEventArgs e)

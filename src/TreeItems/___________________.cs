@@ -558,11 +558,13 @@ namespace Constructor.TreeItems
                 ConfigHistoryManager.PlaceCommand(cmdName, () =>
                 {
                     // Undo puts the detector back at its former position, or appends it if the
-                    // line has since become shorter than that index.
+                    // line has since become shorter than that index, and gives back the UnitsCount
+                    // that Delete took off.
                     if (oldIndex <= al.Items.Count)
                         al.Items.Insert(oldIndex, itemToRemove);
                     else
                         al.Items.Add(itemToRemove);
+                    al.UnitsCount++;
                 }, () => al.Delete(itemToRemove), itemToRemove.IconImage);
             }
         }

@@ -624,10 +624,10 @@ namespace Constructor.UI
             
             // A match needs both the same enum type on the parent's "Тип" property and an equal
             // value, so a parent whose enum type differs but whose numeric value is the same is
-            // not counted.
+            // not counted. A DeskChapter parent has no "Тип"; it is read from its раздел.
             var targetEnumType = targetEnum.GetType();        
 
-            foreach (var parentAccessor in parentAccessorsList)
+            foreach (var parentAccessor in parentAccessorsList.Select(a => (a as DeskChapter)?.раздел ?? a))
             {
                 if (parentAccessor == null) continue;
 
@@ -724,7 +724,7 @@ namespace Constructor.UI
         }
         private static bool IsDirectionTypeFire(DeskDirection deskDirection)
         {
-            // && binds tighter than ||, so the Отключен check applies only together with the
+            // && binds tighter than ||, so the Оповещения check applies only together with the
             // fire-alarm purpose. Firefighting and smoke removal count as fire whatever their
             // purpose.
             if (deskDirection.направление.Тип == ПеречислениеТипыНаправлений.Пожаротушение 
@@ -887,8 +887,8 @@ namespace Constructor.UI
                             switch (type)
                             {
                                 case AddFromDeskChapterFilters.AddToTechFlors:
-                                    // && binds tighter than ||, so for technical floors a disabled
-                                    // direction passes whatever its option. A smoke-removal
+                                    // && binds tighter than ||, so for technical floors a fire-alarm
+                                    // Оповещения direction passes whatever its option. A smoke-removal
                                     // direction passes only with the ТехЭтаж option.
                                     if (alldirs[i].направление.ОпцииДУ == ПеречислениеОпцииДУ.ТехЭтаж &&
                                         alldirs[i].направление.Тип == ПеречислениеТипыНаправлений.Дымоудаление ||
@@ -1039,7 +1039,7 @@ namespace Constructor.UI
             var allalist = ((Application.Current.MainWindow as MainWindow).ldКонфигурация).GetLogicalChildCollection<DeskZone>(); // список всех зон
             for (var i = 0; i < allalist.Count; i++)
             {
-                // Technological zones are always offered. Disabled zones are offered only to
+                // Technological zones are always offered. Fire zones are offered only to
                 // fire-type directions, and security zones only to security-alarm directions.
                 // Zones already bound to this direction are excluded.
                 if (allalist[i].зона.Тип == ПеречислениеТипыЗонКонтроля.Технологическая ||

@@ -508,8 +508,9 @@ namespace Constructor.UIForms
 
         /// <summary>
         /// Records each matching context's position along with a rollback. If the target is an
-        /// IList, the rollback reinserts currentThis at its old index. Otherwise it writes
-        /// currentThis back to a public writable ParentAccessor property.
+        /// IList, the rollback reinserts currentThis at its old index in the list the selector
+        /// returns when the rollback runs, since RemoveFromAccessors replaces such lists. Otherwise
+        /// it writes currentThis back to a public writable ParentAccessor property.
         /// </summary>
         public static List<(UIElementCollection panelChildren, UIElement element, int index, Action onRestored)> BackupInternalPanel<TContext>(
             UIElementCollection children,
@@ -543,8 +544,9 @@ namespace Constructor.UIForms
                         {
                             // The index is clamped at undo time because the list may have shrunk.
                             // For example, oldIndex 5 with 3 items gives an insert at index 3.
-                            int safeIdx = System.Math.Min(oldIndex, list.Count);
-                            list.Insert(safeIdx, currentThis);
+                            var current = (IList)targetSelector(match.context);
+                            int safeIdx = System.Math.Min(oldIndex, current.Count);
+                            current.Insert(safeIdx, currentThis);
                         };
                     }
                 }
