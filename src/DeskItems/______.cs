@@ -21,6 +21,8 @@ namespace Constructor.DeskItems
         ///  для отображения общих свойств
         /// </summary>
         public static readonly DependencyProperty ОбщееОповещениеProperty = DependencyProperty.Register("ОбщееОповещение", typeof(bool), typeof(Раздел));
+        [Display(Name = "m_имяОбщееОповещение")]
+        [Description("m_текстОбщееОповещение")]
         public bool ОбщееОповещение
         {
             get => (bool)GetValue(ОбщееОповещениеProperty);
@@ -32,6 +34,8 @@ namespace Constructor.DeskItems
         }
 
         public static readonly DependencyProperty ОбщийПускProperty = DependencyProperty.Register("ОбщийПуск", typeof(bool), typeof(Раздел));
+        [Display(Name = "m_имяОбщийПуск")]
+        [Description("m_текстОбщийПуск")]
         public bool ОбщийПуск
         {
             get => (bool)GetValue(ОбщийПускProperty);
@@ -43,6 +47,8 @@ namespace Constructor.DeskItems
         }
 
         public static readonly DependencyProperty ОбщаяБлокировкаProperty = DependencyProperty.Register("ОбщаяБлокировка", typeof(bool), typeof(Раздел));
+        [Display(Name = "m_имяОбщаяБлокировка")]
+        [Description("m_текстОбщаяБлокировка")]
         public bool ОбщаяБлокировка
         {
             get => (bool)GetValue(ОбщаяБлокировкаProperty);
@@ -53,6 +59,8 @@ namespace Constructor.DeskItems
             }
         }
         public static readonly DependencyProperty ОбщаяАвтоматикаProperty = DependencyProperty.Register("ОбщаяАвтоматика", typeof(bool), typeof(Раздел));
+        [Display(Name = "m_имяОбщаяАвтоматика")]
+        [Description("m_текстОбщаяАвтоматика")]
         public bool ОбщаяАвтоматика
         {
             get => (bool)GetValue(ОбщаяАвтоматикаProperty);

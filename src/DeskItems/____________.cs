@@ -88,6 +88,8 @@ namespace Constructor.DeskItems
         }
 
         public static readonly DependencyProperty ДвойнаяСработкаProperty = DependencyProperty.Register("ДвойнаяСработка", typeof(bool), typeof(ЗонаКонтроля));
+        [Display(Name = "m_имяДвойнаяСработка")]
+        [Description("m_текстДвойнаяСработка")]
         public bool ДвойнаяСработка
         {
             get => (bool)GetValue(ДвойнаяСработкаProperty);

@@ -13,12 +13,26 @@ namespace Constructor.Property
     {
         /// <summary>
         /// The smoke-control block becomes the DataContext; the valve button reuses the block's own
-        /// handler.
+        /// handler. The type combo is filled here, not bound, so PropComboBox records no history
+        /// step of its own.
         /// </summary>
         public СвойстваБДУ(ref БлокДымоудаления obj)
         {
             this.DataContext = obj;
             InitializeComponent();
+            cbВыборТипаБДУ.SelectedValue = obj.Тип;
+        }
+
+        /// <summary>
+        /// Событие для смены типа БДУ
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void cbВыборТипаБДУ_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The Тип setter records the change, with its valves, as one history step.
+            if (this.DataContext is БлокДымоудаления obj && cbВыборТипаБДУ.SelectedValue is ПеречислениеТипБДУ тип)
+                obj.Тип = тип;
         }
 
         /// <summary>

@@ -178,8 +178,11 @@ namespace Constructor.UIForms
             ппк = selItem;
 
             System.Collections.Generic.List<BaseDevClass> children = UIHelpers.GetLogicalChildCollection<BaseDevClass>(selItem);
-            // Every BaseDevClass under the panel counts toward the 64-device limit.
+            // Every BaseDevClass under the panel counts toward the 64-device limit. The counters
+            // start from zero for the chosen panel, then get its limits.
+            nudБШ.MaxValue = nudБК.MaxValue = nudБУ.MaxValue = nudБР.MaxValue = nudБДУ.MaxValue = nudБПТ.MaxValue = nudБАЛ.MaxValue = nudРИП.MaxValue = 0;
             MaxVal = 64 - children.Count;
+            UpdateMaxValues(MaxVal);
 
         }
     }

@@ -64,6 +64,7 @@ namespace Constructor.UIForms
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             TextInitializer();            
+            nud_ValueChanged(sender, e);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
