@@ -95,7 +95,7 @@ namespace Constructor
         private void GalItem_Click(object sender, RoutedEventArgs e)
         {
             var s = sender as RibbonApplicationMenuItem;
-            if (s != null)
+            if (s != null && CheckUnsavedChangesWorkflow())
             {
                 LoadFile((string)s.Tag);
             }
@@ -680,12 +680,12 @@ namespace Constructor
 
         private void MainForm_OnUsbHidDisConnected(int CountOfConnectedDevices, bool discActive)
         {
-            // A disconnect that discActive marks as the active device always disables access, even
-            // if other devices are still connected.
+            // No device left, or a disconnect that discActive marks as the active device, always
+            // disables access, even if other devices are still connected.
             if ((CountOfConnectedDevices == 0) | discActive)
             {
                 ThreadSafe(delegate { UIHelpers.ReportStatus("Устройство не подключено.", -1, -1); });
-                ThreadSafe(delegate { UpdateDeviceAccessForm(!discActive); });
+                ThreadSafe(delegate { UpdateDeviceAccessForm(false); });
                 return;
             }
             else if (CountOfConnectedDevices == 1)
@@ -1380,8 +1380,9 @@ namespace Constructor
 
         #region менюшки Ribbon
         /// <summary>
-        /// The check runs the serializer, then parses the result again. The error and warning
-        /// counters grow with every run and are never reset here.
+        /// The check runs the serializer, then parses the result again and clears the selection
+        /// the parsed copy's desk items take while loading. The error and warning counters grow
+        /// with every run and are never reset here.
         /// </summary>
         private void btnConfigTest_Click(object sender, RoutedEventArgs e)
         {
@@ -1400,6 +1401,7 @@ namespace Constructor
                 });
                 Constructor.UI.SaveCfg.err_counts++;
             }
+            ClearSelection();
 
             ThreadSafe(delegate
             {

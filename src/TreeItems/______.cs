@@ -334,8 +334,8 @@ namespace Constructor.TreeItems
             {
                 Наименование = LoadCfg.ReadString(16);
 
-                // Slots are restored before Тип and Тактика. Their setters then keep these devices
-                // instead of taking free ones.
+                // Slots are restored first, so the binding at the node's end marker keeps these
+                // devices instead of taking free ones.
                 ChangeAccessorData(ШСОткр, LoadCfg.ElementByNum((short)LoadCfg.ReadUInt16()) as BaseDevContextClass);
                 ChangeAccessorData(ШСЗакр, LoadCfg.ElementByNum((short)LoadCfg.ReadUInt16()) as BaseDevContextClass);
                 ChangeAccessorData(КлючРелеОткр, LoadCfg.ElementByNum((short)LoadCfg.ReadUInt16()) as BaseDevContextClass);
@@ -345,10 +345,10 @@ namespace Constructor.TreeItems
 
                 BitField64 deviceConfig = LoadCfg.ExtractData();
                 ID = deviceConfig.Unpack(10);
-                // The Тип setter binds with the old tactic. The Тактика line then binds again with
-                // the loaded one.
-                Тип = (ПеречислениеТипКлапана)deviceConfig.Unpack<ПеречислениеТипКлапана>();
-                Тактика = (ПеречислениеТактикиКлапана)deviceConfig.Unpack<ПеречислениеТактикиКлапана>();
+                // Тип and Тактика go to the fields, as in Deserialize; slots bind once, at the
+                // node's end marker, with the loaded tactic.
+                _тип = (ПеречислениеТипКлапана)deviceConfig.Unpack<ПеречислениеТипКлапана>();
+                _тактика = (ПеречислениеТактикиКлапана)deviceConfig.Unpack<ПеречислениеТактикиКлапана>();
 
                 ВремяРаботы = deviceConfig.Unpack(9);
                 Задержка = deviceConfig.Unpack(9);

@@ -255,10 +255,10 @@ namespace Constructor.TreeItems
                     return;
             }
 
-            // The file is closed after serialization and only then is the history marked as saved.
+            // SerializeConfiguration marks the history as saved only when it wrote the file; the
+            // file is closed after it.
             this.SerializeConfiguration(fileName);
             Constructor.UI.SaveCfg.CloseFile();
-            ConfigHistoryManager.MarkAsSaved();
         }
 
 
@@ -392,11 +392,12 @@ namespace Constructor.TreeItems
 
                 Constructor.UI.SaveCfg.CloseRootObject();
 
-                // Only a save to a real file updates FileName, the window caption and the status
-                // message.
+                // Only a save to a real file updates FileName, the saved mark, the window caption
+                // and the status message.
                 if (tmpFileName != null)
                 {
                     this.FileName = tmpFileName;
+                    ConfigHistoryManager.MarkAsSaved();
                     mw.UpdateMainWindowCaption();
                     UIHelpers.ReportStatus((string)Application.Current.Resources["m_имяФайлКонфигурацииСохранен"], -1, -1);
                 }

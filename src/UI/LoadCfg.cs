@@ -88,7 +88,7 @@ namespace Constructor.UI
                 // The flag must be cleared here because a previous binary load leaves it set and
                 // the parser branches on it.
                 binSerialize = false;
-                stream = File.Open(FileName, FileMode.Open);
+                stream = File.Open(FileName, FileMode.Open, FileAccess.Read);
                 var конфигурация = Deserialize();
                 // Only the text-file path stamps the editor identity; a configuration loaded from
                 // bytes keeps whatever its own loader set.
@@ -196,14 +196,14 @@ namespace Constructor.UI
 		
 
 		/// <summary>
-		/// Quoted text returns a string with every quote removed, not only the outer pair. Hex is
-		/// parsed as Int16, so "0xffff" gives -1, not 65535. Anything else that does not parse
-		/// returns null, and callers that cast with (int) then throw.
+		/// Quoted text returns the text between the quotes, each \q turned back into the quote
+		/// SaveCfg escaped. Hex is parsed as Int16, so "0xffff" gives -1, not 65535. Anything else
+		/// that does not parse returns null, and callers that cast with (int) then throw.
 		/// </summary>
 		public static object ParseElement(string Value)
 		{
 			if (Value.Length >= 2 && Value[0] == '\"' && Value[Value.Length - 1] == '\"')
-				return Value.Replace("\"", "");
+				return Value.Replace("\"", "").Replace("\\q", "\"");
 			Value = Value.ToLower();
 			if (IsHexadecimal(Value))
 			{

@@ -15,13 +15,13 @@ namespace Constructor.Tests
             File.WriteAllText(path, new string('x', 500));
 
             SaveCfg.OpenFile(path);
-            SaveCfg.PutElement("Комментарий", "строка 1\r\nстрока 2", 256);
+            SaveCfg.PutElement("Комментарий", "строка 1\r\n\"строка 2\"", 256);
             SaveCfg.PutElement("inum", 10, 4);
             SaveCfg.PutElement("Адрес", (byte)5);
             SaveCfg.PutElement("Флаг", true);
             SaveCfg.CloseFile();
 
-            Assert.Equal("Комментарий = \"строка 1\\r\\nстрока 2\"\r\ninum = 0xA\r\nАдрес = 0x5\r\nФлаг = \"True\"\r\n",
+            Assert.Equal("Комментарий = \"строка 1\\r\\n\\qстрока 2\\q\"\r\ninum = 0xA\r\nАдрес = 0x5\r\nФлаг = \"True\"\r\n",
                 File.ReadAllText(path, Encoding.GetEncoding(1251)));
             File.Delete(path);
         }
