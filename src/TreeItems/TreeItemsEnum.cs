@@ -612,7 +612,7 @@ namespace Constructor.TreeItems {
     /// 45 сек.
     /// </summary>
     [System.ComponentModel.DataAnnotations.Display(Name = "m_имяВремя45сек")]
-    _45сек = 60
+    _45сек = 45
     }
     /// <summary>
     /// Перечисление типов скорости снятия ШСО.

@@ -4,6 +4,7 @@ namespace Constructor.TreeItems
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
     using System.Windows;
+    using System.Windows.Controls;
     using Constructor.UI;
     using Constructor.UIForms;
 
@@ -374,39 +375,54 @@ namespace Constructor.TreeItems
         }
 
         /// <summary>
-        /// Timing is pushed into the dependent relays before the slot references are written.
+        /// Copies the timing of every valve under node into the keys and relays bound to its
+        /// slots. A block writes its keys before its valves, so this runs before anything is saved.
         /// </summary>
+        public static void SetAllValveDepsTiming(ItemsControl node)
+        {
+            foreach (var item in node.Items)
+            {
+                if (item is Клапан valve)
+                    valve.SetValveDepsTiming();
+                else if (item is ItemsControl child)
+                    SetAllValveDepsTiming(child);
+            }
+        }
+
+        private void SetValveDepsTiming()
+        {
+            // Записать параметры для зависимостей
+            switch (Тип)
+            {
+                case ПеречислениеТипКлапана.Этажный:
+                    // Floor dampers use no delay on either relay.
+                    SetValveDepsTiming(КлючРелеОткр.Tag, ВремяРаботы, 0);
+                    SetValveDepsTiming(КлючРелеЗакр.Tag, ВремяРаботы, 0);
+                    break;
+
+                case ПеречислениеТипКлапана.ТехВытяжной:
+                case ПеречислениеТипКлапана.ТехПриточный:
+                    // On technical dampers only the open relay gets the delay, for example run
+                    // 2 and delay 2 versus run 2 and delay 0 on close.
+                    SetValveDepsTiming(КлючРелеОткр.Tag, ВремяРаботы, Задержка);
+                    SetValveDepsTiming(КлючРелеЗакр.Tag, ВремяРаботы, 0);
+                    break;
+
+                case ПеречислениеТипКлапана.ТехВент:
+                    SetValveDepsTiming(КлючРеле22Вент.Tag, 0, Задержка);
+                    break;
+
+                case ПеречислениеТипКлапана.ТехНагрев:
+                    SetValveDepsTiming(КлючРеле22Нагр.Tag, 0, Задержка);
+                    break;
+            }
+        }
+
         public new void Save()
         {
             SaveCfg.OpenRootObject(this);
             {
                 SaveCfg.PutElement("Наименование", Наименование, 16);
-
-                // Записать параметры для зависимостей
-                switch (Тип)
-                {
-                    case ПеречислениеТипКлапана.Этажный:
-                        // Floor dampers use no delay on either relay.
-                        SetValveDepsTiming(КлючРелеОткр.Tag, ВремяРаботы, 0);
-                        SetValveDepsTiming(КлючРелеЗакр.Tag, ВремяРаботы, 0);
-                        break;
-
-                    case ПеречислениеТипКлапана.ТехВытяжной:
-                    case ПеречислениеТипКлапана.ТехПриточный:
-                        // On technical dampers only the open relay gets the delay, for example run
-                        // 2 and delay 2 versus run 2 and delay 0 on close.
-                        SetValveDepsTiming(КлючРелеОткр.Tag, ВремяРаботы, Задержка);
-                        SetValveDepsTiming(КлючРелеЗакр.Tag, ВремяРаботы, 0);
-                        break;
-
-                    case ПеречислениеТипКлапана.ТехВент:
-                        SetValveDepsTiming(КлючРеле22Вент.Tag, 0, Задержка);
-                        break;
-
-                    case ПеречислениеТипКлапана.ТехНагрев:
-                        SetValveDepsTiming(КлючРеле22Нагр.Tag, 0, Задержка);
-                        break;
-                }
 
                 // Записать ссылку на устройство в слоты
                 SaveCfg.PutElement("ШСОткр", (ushort)SaveCfg.ElementAt(ШСОткр.Tag));

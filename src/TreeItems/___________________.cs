@@ -272,6 +272,7 @@ namespace Constructor.TreeItems
                 SaveDate = DateTime.Now;
                 // Запись общей инфы в сериализованный поток
                 Constructor.UI.SaveCfg.OpenFile(tmpFileName);
+                Клапан.SetAllValveDepsTiming(this);
                 Constructor.UI.SaveCfg.OpenRootObject(this);
                 Constructor.UI.SaveCfg.PutElement("Magic", Magic, 4);
                 Constructor.UI.SaveCfg.PutElement("Version", CfgVersion);
