@@ -43,7 +43,7 @@ namespace Constructor.Desk
 		    var propertyInfo = obj.GetType().GetProperty("IsSelected");
             var propertyMin = obj.GetType().GetProperty("IsMinimized");
             // If the element itself has no IsSelected, the search moves to its DataContext, and
-            // IsMinimized is looked up there too.
+            // IsMinimized is looked up there too; with no DataContext neither is set.
             if (propertyInfo == null && targetObject as FrameworkElement != null)
             {
                 obj = (targetObject as FrameworkElement).DataContext;
@@ -57,7 +57,7 @@ namespace Constructor.Desk
             {
                 propertyInfo.SetValue(obj, true, null);
             }
-            if (propertyMin != null && propertyMin.CanWrite)
+            if (obj != null && propertyMin != null && propertyMin.CanWrite)
             {
                 // The item is expanded when selected, so the selection is visible.
                 propertyMin.SetValue(obj, false, null);

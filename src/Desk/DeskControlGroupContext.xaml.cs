@@ -130,8 +130,7 @@ namespace Constructor.Desk
         /// <param name="remove">Удаляемый объект-потомок</param>
         public void RemoveSelf(DeskControlGroupContext remove = null)
         {
-            // Called with no argument the tile removes itself; the item unlinked is still taken
-            // from this tile's DataContext, not from the argument.
+            // Called with no argument the tile removes itself.
             if (remove == null)
                 remove = this;
 
@@ -153,15 +152,15 @@ namespace Constructor.Desk
             if (remove.ParentAccessor is DeskControlGroup group)
             {
                 // The DataContext type picks which item list drops the group accessor.
-                if (this.DataContext is DeskItems.Направление dir)
+                if (remove.DataContext is DeskItems.Направление dir)
                 {
                     dir.RemoveAccessor(group);
                 }
-                if (this.DataContext is DeskItems.Раздел ch)
+                if (remove.DataContext is DeskItems.Раздел ch)
                 {
                     ch.RemoveAccessor(group);
                 }
-                if (this.DataContext is DeskItems.ЗонаКонтроля zn)
+                if (remove.DataContext is DeskItems.ЗонаКонтроля zn)
                 {
                     zn.RemoveAccessor(group);
                 }
@@ -178,7 +177,7 @@ namespace Constructor.Desk
             }
 
             // Cleared last so the checks above still see the old parent.
-            ParentAccessor = null;
+            remove.ParentAccessor = null;
         }
 
         private void MiSeize_Click(object sender, RoutedEventArgs e)

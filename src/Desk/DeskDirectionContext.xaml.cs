@@ -119,7 +119,7 @@ namespace Constructor.Desk
             {
                 // Only a zone DataContext drops the direction accessor; counters are recomputed
                 // either way.
-                if (this.DataContext is DeskItems.ЗонаКонтроля z)
+                if (remove.DataContext is DeskItems.ЗонаКонтроля z)
                 {
                     z.RemoveAccessor(direction);
                 }
@@ -136,7 +136,7 @@ namespace Constructor.Desk
             }
 
             // Cleared last so the checks above still see the old parent.
-            ParentAccessor = null;
+            remove.ParentAccessor = null;
         }
 
         private void MiSeize_Click(object sender, RoutedEventArgs e)

@@ -99,7 +99,7 @@ namespace Constructor.Desk
             if (old is DeskID)
             {
                 // Remove from DeskItem
-                (DataContext as Constructor.DeskItems.ГруппаУправления)?.RemoveAccessor(old as DeskID);
+                (remove.DataContext as Constructor.DeskItems.ГруппаУправления)?.RemoveAccessor(old as DeskID);
                 (old as DeskID).InvalidateCounters();
 
                 // Collapse the identifier once it can no longer be maximized, so an emptied
@@ -107,7 +107,7 @@ namespace Constructor.Desk
                 if (!(old as DeskID).CanMaximized() && !(old as DeskID).IsMinimized)
                     (old as DeskID).IsMinimized = true;
             }
-            ParentAccessor = null;
+            remove.ParentAccessor = null;
         }
         private void MiSeize_Click(object sender, RoutedEventArgs e)
         {

@@ -128,7 +128,7 @@ namespace Constructor.DeskItems
 
         /// <summary>
         /// The registered name is "ChapterID" although the field is named DirectionIDProperty. The
-        /// setter raises no event, so DisplayName does not update when the ID changes.
+        /// setter also announces DisplayName, which shows the ID.
         /// </summary>
         public static readonly DependencyProperty DirectionIDProperty = DependencyProperty.Register("ChapterID", typeof(int), typeof(Раздел));
         public int ChapterID
@@ -137,6 +137,8 @@ namespace Constructor.DeskItems
             set
             {
                 SetValue(DirectionIDProperty, value);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ChapterID)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName)));
             }
         }
 
@@ -184,6 +186,7 @@ namespace Constructor.DeskItems
             {
                 SetValue(ТипProperty, value);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Тип)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName)));
             }
         }
 
@@ -195,6 +198,7 @@ namespace Constructor.DeskItems
             {
                 SetValue(НаименованиеProperty, value);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Наименование)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName)));
             }
         }
 
@@ -202,8 +206,7 @@ namespace Constructor.DeskItems
         {
             get
             {
-                // The ID is padded to three digits, for example 42 gives "042". Changing
-                // Наименование or Тип does not raise a DisplayName change here.
+                // The ID is padded to three digits, for example 42 gives "042".
                 string strDir = Application.Current.Resources["m_имяР"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " "
                                     + ChapterID.ToString("D3") + " "
                                     + Наименование;

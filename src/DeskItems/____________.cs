@@ -48,9 +48,13 @@ namespace Constructor.DeskItems
         public int ZoneID
         {
             get => (int)GetValue(ZoneIDProperty);
-            // No notification is raised, so DisplayName, which shows ZoneID, does not refresh when
-            // ZoneID changes.
-            set { SetValue(ZoneIDProperty, value); }
+            // DisplayName shows ZoneID, so its change is announced as well.
+            set
+            {
+                SetValue(ZoneIDProperty, value);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ZoneID)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName)));
+            }
         }
         public static readonly DependencyProperty ParentAccessorsListProperty = DependencyProperty.Register("ParentAccessorsList", typeof(List<object>), typeof(ЗонаКонтроля));
         public List<object> ParentAccessorsList

@@ -22,9 +22,7 @@ namespace Constructor.DeskItems
             set
             {
                 SetValue(ОпцииProperty, value);
-                // The event carries the name "ОпцииProperty", not "Опции", so a binding listening
-                // on "Опции" gets no notice from this setter.
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ОпцииProperty)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Опции)));
             }
         }
 
@@ -52,8 +50,8 @@ namespace Constructor.DeskItems
         }
 
         /// <summary>
-        /// Shared default key of sixteen characters, given to every new instance by the
-        /// constructor.
+        /// Default key of sixteen characters; the constructor gives every new instance its own
+        /// copy.
         /// </summary>
         private static char[] ключТМ = { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F' };
         public static readonly DependencyProperty КлючТМProperty = DependencyProperty.Register("КлючТМ", typeof(char[]), typeof(Идентификатор));
@@ -63,9 +61,7 @@ namespace Constructor.DeskItems
             set
             {
                 SetValue(КлючТМProperty, value);
-                // Like Опции, the event name here is "КлючТМProperty" rather than the property
-                // name.
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(КлючТМProperty)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(КлючТМ)));
             }
         }
 
@@ -91,9 +87,13 @@ namespace Constructor.DeskItems
         public int ID
         {
             get => (int)GetValue(IDProperty);
-            // No PropertyChanged is raised here, so DisplayName, which shows ID, is not refreshed
-            // through INotifyPropertyChanged.
-            set { SetValue(IDProperty, value); }
+            // DisplayName shows ID, so its change is announced as well.
+            set
+            {
+                SetValue(IDProperty, value);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ID)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName)));
+            }
         }
 
         public static readonly DependencyProperty ТипProperty = DependencyProperty.Register("Тип", typeof(ПеречислениеТипИдентификатора), typeof(Идентификатор));
@@ -104,6 +104,7 @@ namespace Constructor.DeskItems
             {
                 SetValue(ТипProperty, value);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Тип)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName)));
             }
         }
 
@@ -115,6 +116,7 @@ namespace Constructor.DeskItems
             {
                 SetValue(НаименованиеProperty, value);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Наименование)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName)));
             }
         }
 
@@ -141,9 +143,7 @@ namespace Constructor.DeskItems
         {
             this.Тип = Тип;
             this.Наименование = Наименование;
-            // The array is assigned, not copied, so every instance shares one array and a change
-            // to its elements shows in all of them.
-            КлючТМ = ключТМ;
+            КлючТМ = (char[])ключТМ.Clone();
             ID = UI.UIHelpers.GetValidIDID();
 
             System.Windows.Controls.Image img;

@@ -69,7 +69,13 @@ namespace Constructor.DeskItems
 		public int ControlGroupID
 		{
 			get { return (int)GetValue(ControlGroupIDProperty); }
-			set { SetValue(ControlGroupIDProperty, value); }
+			// DisplayName shows the ID, so its change is announced as well.
+			set
+			{
+				SetValue(ControlGroupIDProperty, value);
+				PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("ControlGroupID"));
+				PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("DisplayName"));
+			}
 		}
 
 		// Объекты. управляющие данной группой
@@ -114,6 +120,8 @@ namespace Constructor.DeskItems
 			{
 				SetValue(ТипProperty, value);
 				PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("Тип"));
+				// DisplayName includes the type name, so it is re-announced.
+				PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("DisplayName"));
 			}
 		}
 

@@ -27,7 +27,10 @@ namespace Constructor.PropertyIF
             {
                 if (txtNum != null)
                 {
-                    // Подписываемся на получение и потерю фокуса
+                    // Подписываемся на получение и потерю фокуса. Loaded fires again after each
+                    // unload, so an earlier subscription is dropped first.
+                    txtNum.GotFocus -= TxtNum_GotFocus;
+                    txtNum.LostFocus -= TxtNum_LostFocus;
                     txtNum.GotFocus += TxtNum_GotFocus;
                     txtNum.LostFocus += TxtNum_LostFocus;
                 }

@@ -23,8 +23,7 @@ namespace Constructor.PropertyIF
                 {
                     BoldFontSetter(Button, IsChecked);
                 }
-                // Markup sets Text past the CLR setter below, and the inherited DataContext is
-                // there only now, so the label is filled here.
+                // The inherited DataContext is there only now, so the label is filled again here.
                 TextRegion.Text = FieldNameHelper.GetLocalizedDisplayName(DataContext, (string)Text);
             };
         }
@@ -43,7 +42,10 @@ namespace Constructor.PropertyIF
             }
         }
 
-        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(object), typeof(PropCheckBox));
+        // Markup and bindings set Text past the CLR setter, so the label and PropertyChanged
+        // follow the property itself.
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(object), typeof(PropCheckBox),
+            new PropertyMetadata(null, (d, e) => ((PropCheckBox)d).OnTextChanged()));
 
         public object Text
         {
@@ -54,14 +56,18 @@ namespace Constructor.PropertyIF
             set
             {
                 SetValue(TextProperty, value);
-                // TextRegion is null until the template is built, so the label is refreshed only
-                // once it exists.
-                if (TextRegion != null)
-                {
-                    TextRegion.Text = FieldNameHelper.GetLocalizedDisplayName(DataContext, (string)Text);
-                }
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Text)));
             }
+        }
+
+        private void OnTextChanged()
+        {
+            // TextRegion is null until the template is built, so the label is refreshed only
+            // once it exists.
+            if (TextRegion != null)
+            {
+                TextRegion.Text = FieldNameHelper.GetLocalizedDisplayName(DataContext, (string)Text);
+            }
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Text)));
         }
 
         private void CheckBox_Click(object sender, RoutedEventArgs e)

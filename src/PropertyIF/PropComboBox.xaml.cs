@@ -96,8 +96,8 @@ namespace Constructor.PropertyIF
                     context.GetType().GetProperty(propName)?.SetValue(context, oldValue);
                     // Обновляем TwoWay-binding
                     System.Windows.Data.BindingOperations.GetBindingExpression(currentCombo, Selector.SelectedValueProperty)?.UpdateTarget();
-                    // Явная синхронизация UI через вызов SelectionChanged
-                    currentCombo.RaiseEvent(new SelectionChangedEventArgs(Selector.SelectionChangedEvent, e.RemovedItems, e.AddedItems));
+                    // Явная синхронизация UI через вызов SelectionChanged с обратными аргументами
+                    currentCombo.RaiseEvent(new SelectionChangedEventArgs(Selector.SelectionChangedEvent, e.AddedItems, e.RemovedItems));
                 },
                 () => // redo
                 {
@@ -105,8 +105,8 @@ namespace Constructor.PropertyIF
                     context.GetType().GetProperty(propName)?.SetValue(context, newValue);
                     // Обновляем TwoWay-binding
                     System.Windows.Data.BindingOperations.GetBindingExpression(currentCombo, Selector.SelectedValueProperty)?.UpdateTarget();
-                    // Явная синхронизация UI через вызов SelectionChanged с обратными аргументами
-                    currentCombo.RaiseEvent(new SelectionChangedEventArgs(Selector.SelectionChangedEvent, e.AddedItems, e.RemovedItems));
+                    // Явная синхронизация UI через вызов SelectionChanged
+                    currentCombo.RaiseEvent(new SelectionChangedEventArgs(Selector.SelectionChangedEvent, e.RemovedItems, e.AddedItems));
                 }, icon);
         }
     }

@@ -130,11 +130,14 @@ namespace Constructor.PropertyIF
 			MaxValue = 32767;
 
 			// Focus handlers are attached on Loaded, so any edit made before the control loads is
-			// not recorded in the history.
+			// not recorded in the history. Loaded fires again after each unload, so an earlier
+			// subscription is dropped first.
 			this.Loaded += (s, e) =>
 			{
 				if (txtNum != null)
 				{
+					txtNum.GotFocus -= TxtNum_GotFocus;
+					txtNum.LostFocus -= TxtNum_LostFocus;
 					txtNum.GotFocus += TxtNum_GotFocus;
 					txtNum.LostFocus += TxtNum_LostFocus;
 				}
@@ -281,6 +284,9 @@ namespace Constructor.PropertyIF
 			}
 			else
 			{
+				// Only digits are left, so the parse fails on an empty box, read as 0, or on a
+				// number past int, which is above MaxValue; both are held to the range.
+				num = txtNum.Text.Length == 0 ? Math.Max(0, MinValue) : MaxValue;
 				Value = num;
 				txtNum.Text = num.ToString();
 			}

@@ -1238,7 +1238,7 @@ namespace Constructor.UI
             
             // Если свойство IsMinimized найдено и доступно для записи,
             // устанавливаем его в false
-            if (isMinimizedProperty != null && isMinimizedProperty.CanWrite)
+            if (target != null && isMinimizedProperty != null && isMinimizedProperty.CanWrite)
             {
                 isMinimizedProperty.SetValue(target, false);
             }
