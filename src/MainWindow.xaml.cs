@@ -536,8 +536,9 @@ namespace Constructor
                     AddToPropertyWindowContext(СвойтсвБлока);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                UIHelpers.ReportStatus(ex.Message, -1, -1);
                 return;
             }
 
@@ -1173,7 +1174,7 @@ namespace Constructor
                 }
 
                 //Запись конфигурации в память идентификационного модуля (IIC).
-                if (USBCommands.SetRequest(m_MonitorWindow.USBHandle, UsbCmd.UCH_CFG_W, Marshal.SizeOf(typeof(UsbCfgHeader))))
+                if (operation_status && USBCommands.SetRequest(m_MonitorWindow.USBHandle, UsbCmd.UCH_CFG_W, Marshal.SizeOf(typeof(UsbCfgHeader))))
                 {
                     if (USBCommands.WriteData(m_MonitorWindow.USBHandle, new byte[0], 0))
                     {

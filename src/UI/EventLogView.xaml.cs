@@ -166,6 +166,8 @@ namespace Constructor.UI
                             }));
                         }
                     }
+                    else
+                        canRead = false;
                 }
 
                 if (!canRead)

@@ -90,6 +90,8 @@ namespace Constructor.UI
                 binSerialize = false;
                 stream = File.Open(FileName, FileMode.Open, FileAccess.Read);
                 var конфигурация = Deserialize();
+                if (конфигурация == null)
+                    throw new Exception("Неправильный файл конфигурации");
                 // Only the text-file path stamps the editor identity; a configuration loaded from
                 // bytes keeps whatever its own loader set.
                 конфигурация.EditorText = UI.UIHelpers.GetUserIdentityRobust();
@@ -133,12 +135,12 @@ namespace Constructor.UI
 		}
 
 		/// <summary>
-		/// The pattern is not anchored, so any string containing a digit run passes, and
-		/// Int32.Parse then decides whether it really is a number.
+		/// Only an optional minus and digits, the whole string, pass; anything else is left to
+		/// ParseElement's null.
 		/// </summary>
 		private static bool IsDecimal(string hc)
 		{
-			if (Regex.IsMatch(hc, @"[0-9]{1,}\b"))
+			if (Regex.IsMatch(hc, @"^-?[0-9]{1,}$"))
 				return true;
 			else
 				return false;
@@ -742,14 +744,15 @@ namespace Constructor.UI
 
 		private static string ReadLine()
 		{
-			// A text line holds at most 512 bytes; any further bytes stay in the stream and are
-			// read as the next line. A full 512-byte line would also make the terminator write
-			// below go past the buffer.
+			// The buffer doubles whenever a line fills it, so a line of any length is read whole
+			// and the terminator write below stays inside the buffer.
 			Byte[] str = new Byte[512];
 			int i = 0;
 			int len = 0;
-			for (; i < 512; i++)
+			for (; ; i++)
 			{
+				if (len == str.Length - 1)
+					Array.Resize(ref str, str.Length * 2);
 				if (reader.BaseStream.Position >= reader.BaseStream.Length)
 				{
 					break;

@@ -261,7 +261,7 @@ namespace Constructor.UI
         }
 
         /// <summary>
-        /// In binary mode a null string becomes empty and is sized to iLen before conversion to
+        /// A null string becomes empty. In binary mode it is sized to iLen before conversion to
         /// windows-1251, so the field has a fixed width. Text mode escapes CR and LF so the value
         /// stays on one line, and a quote as \q so the line keeps only the outer pair.
         /// </summary>
@@ -280,7 +280,7 @@ namespace Constructor.UI
             }
             else
             {
-                obj= obj.Replace("\r", "\\r");
+                obj= (obj ?? "").Replace("\r", "\\r");
                 obj= obj.Replace("\n", "\\n");
                 obj= obj.Replace("\"", "\\q");
                 WriteLine(string.Format("{0} = \"{1}\"", name, obj));

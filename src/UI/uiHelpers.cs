@@ -316,10 +316,9 @@ namespace Constructor.UI
         /// <param name="did"></param>
         public static void RemoveFromList(List<DeskID> didlist, DeskID did)
         {
-            // List.Remove drops only the first occurrence per call, so repeating it removes
-            // duplicates. The loop bound is re-read after each removal, which matters when the
-            // list has more than one copy of did.
-            for (var i = 0; i < didlist.Count; i++)
+            // List.Remove drops only the first occurrence per call, so it is repeated once for
+            // each entry the list had, which removes every copy of did.
+            for (var i = didlist.Count; i > 0; i--)
             {
                 didlist.Remove(did);
             }
@@ -827,11 +826,11 @@ namespace Constructor.UI
                 AddInfoText(status);
             }
 
-            // Zero or a negative maximum hides the progress bar. A positive maximum does not make
-            // it visible again, so it stays collapsed once hidden by an earlier call.
+            // Zero or a negative maximum hides the progress bar; a positive maximum shows it.
             if (max_progress <= 0) mainWindow.pbStatus.Visibility = Visibility.Collapsed;
             else
             {
+                mainWindow.pbStatus.Visibility = Visibility.Visible;
                 mainWindow.pbStatus.Minimum = 0;
                 mainWindow.pbStatus.Maximum = max_progress;
                 mainWindow.pbStatus.Value = progress;

@@ -18,15 +18,15 @@ namespace Constructor.UIForms
 
         private void TextInitializer()
         {
-            nudППК.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяППК"]);
-            nudБШ.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяБШ"]);
-            nudБУ.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяБУ"]);
-            nudБК.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяБК"]);
-            nudБР.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяБР"]);
-            nudБДУ.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяБДУ"]);
-            nudБПТ.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяБПТ"]);
-            nudБАЛ.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяБАЛ"]);
-            nudРИП.ValueName = GenerateDisplayName((string)Application.Current.Resources["m_имяРИП"]);
+            nudППК.ValueName = GenerateDisplayName("ППК");
+            nudБШ.ValueName = GenerateDisplayName("БШ");
+            nudБУ.ValueName = GenerateDisplayName("БУ");
+            nudБК.ValueName = GenerateDisplayName("БК");
+            nudБР.ValueName = GenerateDisplayName("БР");
+            nudБДУ.ValueName = GenerateDisplayName("БДУ");
+            nudБПТ.ValueName = GenerateDisplayName("БПТ");
+            nudБАЛ.ValueName = GenerateDisplayName("БАЛ");
+            nudРИП.ValueName = GenerateDisplayName("РИП");
         }
 
         /// <summary>

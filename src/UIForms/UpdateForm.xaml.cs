@@ -602,9 +602,9 @@ namespace Constructor.UIForms
 
                         var buffer = pi.MainData;
                         // Pads the image up to a multiple of 512 bytes so the write loop below
-                        // always sends whole pages; for example, 1000 bytes become (1000 | 511) +
-                        // 1 = 1024, and the extra bytes are zero.
-                        Array.Resize(ref buffer, (buffer.Length | 511) + 1);
+                        // always sends whole pages; for example, 1000 bytes become (1000 + 511) &
+                        // ~511 = 1024, 1024 stays 1024, and the extra bytes are zero.
+                        Array.Resize(ref buffer, (buffer.Length + 511) & ~511);
                         // The controller is told the unpadded MainSize from the header, not the
                         // padded buffer length.
                         if (USBCommands.SetRequest(m_MonitorWindow.USBHandle, UsbCmd.CLF_FIRMW_SIZE, (int)pi.Header.MainSize))
@@ -630,6 +630,11 @@ namespace Constructor.UIForms
                                 }
                             }
                             await Task.Delay(200);
+                        }
+                        else
+                        {
+                            UpdateMainProgress("Ошибка", -1);
+                            throw new Exception("Ошибка обновления");
                         }
 
                         inDFUstate = USBCommands.IsInDFU(m_MonitorWindow.USBHandle);
