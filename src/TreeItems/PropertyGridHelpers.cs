@@ -20,8 +20,8 @@ namespace Constructor.TreeItems
         public static void SetReadOnlyAttributeValue(object _this, string propertyName, object value)
         {
             ReadOnlyAttribute readOnlyAttribute = (ReadOnlyAttribute)TypeDescriptor.GetProperties(_this)[propertyName].Attributes[typeof(ReadOnlyAttribute)];
-            // Same approach for ReadOnly, using the private field "readonly".
-            readOnlyAttribute.GetType().GetField("readonly", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(readOnlyAttribute, value);
+            // Same approach for ReadOnly, using the private field "isReadOnly".
+            readOnlyAttribute.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(readOnlyAttribute, value);
         }
     }
 }

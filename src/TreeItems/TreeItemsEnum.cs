@@ -188,7 +188,7 @@ namespace Constructor.TreeItems {
         /// <summary>
     /// Пуск.
     /// </summary>
-    [System.ComponentModel.Description("m_текстТактикиКлючПТНеВходи")]
+    [System.ComponentModel.Description("m_текстТактикиКлючПТПуск")]
 [System.ComponentModel.DataAnnotations.Display(Name = "m_имяТактикиКлючПТПуск")]
     Пуск
     }

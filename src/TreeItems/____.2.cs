@@ -416,7 +416,7 @@ namespace Constructor.TreeItems
     class EnumConverterHelper : EnumConverter
     {
         private readonly Type enumType;
-        private EnumConverterHelper(Type type) : base(type)
+        public EnumConverterHelper(Type type) : base(type)
         {
             enumType = type;
         }

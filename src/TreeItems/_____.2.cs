@@ -339,6 +339,8 @@ namespace Constructor.TreeItems
 					if (loop.Тип != this.Тип ||
 						loop.УДП != this.УДП ||
 						loop.Тшст != this.Тшст ||
+						loop.ТипБлокировочногоШСТ != this.ТипБлокировочногоШСТ ||
+						loop.КонтрольПоложенияШСТ != this.КонтрольПоложенияШСТ ||
 						loop.Тшсп != this.Тшсп ||
 						loop.ШПНС != this.ШПНС ||
 						loop.Круглосуточный != this.Круглосуточный ||
@@ -416,6 +418,8 @@ namespace Constructor.TreeItems
 				snapshot.TargetLoop.Тип = source.Тип;
 				snapshot.TargetLoop.УДП = source.УДП;
 				snapshot.TargetLoop.Тшст = source.Тшст;
+				snapshot.TargetLoop.ТипБлокировочногоШСТ = source.ТипБлокировочногоШСТ;
+				snapshot.TargetLoop.КонтрольПоложенияШСТ = source.КонтрольПоложенияШСТ;
 				snapshot.TargetLoop.Тшсп = source.Тшсп;
 				snapshot.TargetLoop.ШПНС = source.ШПНС;
 				snapshot.TargetLoop.Круглосуточный = source.Круглосуточный;
@@ -617,6 +621,8 @@ namespace Constructor.TreeItems
 			private readonly dynamic _тип;
 			private readonly dynamic _удп;
 			private readonly dynamic _тшст;
+			private readonly dynamic _типБлокировочногоШСТ;
+			private readonly dynamic _контрольПоложенияШСТ;
 			private readonly dynamic _тшсп;
 			private readonly dynamic _шпнс;
 			private readonly bool _круглосуточный;
@@ -645,6 +651,8 @@ namespace Constructor.TreeItems
 				_тип = loop.Тип;
 				_удп = loop.УДП;
 				_тшст = loop.Тшст;
+				_типБлокировочногоШСТ = loop.ТипБлокировочногоШСТ;
+				_контрольПоложенияШСТ = loop.КонтрольПоложенияШСТ;
 				_тшсп = loop.Тшсп;
 				_шпнс = loop.ШПНС;
 				_круглосуточный = loop.Круглосуточный;
@@ -667,6 +675,8 @@ namespace Constructor.TreeItems
 				TargetLoop.Тип = _тип;
 				TargetLoop.УДП = _удп;
 				TargetLoop.Тшст = _тшст;
+				TargetLoop.ТипБлокировочногоШСТ = _типБлокировочногоШСТ;
+				TargetLoop.КонтрольПоложенияШСТ = _контрольПоложенияШСТ;
 				TargetLoop.Тшсп = _тшсп;
 				TargetLoop.ШПНС = _шпнс;
 				TargetLoop.Круглосуточный = _круглосуточный;

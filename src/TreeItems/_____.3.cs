@@ -475,7 +475,7 @@ namespace Constructor.TreeItems
 
         /// <summary>
         /// An address is free when no direct child uses it. If a child already has it, it counts as
-        /// valid only when the caller asks for the panel itself.
+        /// valid only when that child is the device asking.
         /// </summary>
         public bool IsAddressValid(int address, BaseDevClass device)
         {
@@ -485,7 +485,7 @@ namespace Constructor.TreeItems
                 if (bdc != null)
                 {
                     if (address == bdc.DeviceAddress)
-                        return device.Equals(this) ? true : false;
+                        return device.Equals(bdc) ? true : false;
                 }
             }
 

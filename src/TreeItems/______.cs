@@ -188,8 +188,8 @@ namespace Constructor.TreeItems
                     }
                     isMonActive = isCtrActive = isMlstActive = isDotActive = true;
                     // НаУдержание needs no open relay. НаОткрывание needs no close relay.
-                    if (Тактика == ПеречислениеТактикиКлапана.НаУдержание) isMlstActive = false;
-                    else if (Тактика == ПеречислениеТактикиКлапана.НаОткрывание) isDotActive = false;
+                    if (this.Тактика == ПеречислениеТактикиКлапана.НаУдержание) isMlstActive = false;
+                    else if (this.Тактика == ПеречислениеТактикиКлапана.НаОткрывание) isDotActive = false;
                     break;
             }
 
@@ -222,9 +222,9 @@ namespace Constructor.TreeItems
                     case ПеречислениеТипКлапана.Этажный:
                     case ПеречислениеТипКлапана.ТехВытяжной:
                     case ПеречислениеТипКлапана.ТехПриточный:
-                        // The close relay is required only for a РеверсивныйСЭД tactic. The other
-                        // slots must always be bound.
-                        return ШСОткр.Tag != null && ШСЗакр.Tag != null && КлючРелеОткр.Tag != null && (КлючРелеЗакр.Tag != null || Тактика != ПеречислениеТактикиКлапана.РеверсивныйСЭД);
+                        // The relays follow the slots ChangeValveTactic shows: НаУдержание needs
+                        // no open relay, НаОткрывание no close relay. Both loops are always needed.
+                        return ШСОткр.Tag != null && ШСЗакр.Tag != null && (КлючРелеОткр.Tag != null || Тактика == ПеречислениеТактикиКлапана.НаУдержание) && (КлючРелеЗакр.Tag != null || Тактика == ПеречислениеТактикиКлапана.НаОткрывание);
                     case ПеречислениеТипКлапана.ТехНагрев:
                         return КлючРеле22Нагр.Tag != null;
                     case ПеречислениеТипКлапана.ТехВент:
