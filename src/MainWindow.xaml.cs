@@ -1224,7 +1224,7 @@ namespace Constructor
                 hdr.wCRC16 = 0;
                 // The header arrives in a single 64-byte read and is then mapped onto
                 // UsbCfgHeader.
-                byte[] rdpHdr = new byte[64];
+                byte[] rdpHdr = new byte[USBCommands.PAGE_IN_SIZE];
                 if (!USBCommands.ReadData(m_MonitorWindow.USBHandle, rdpHdr, 0))
                     operation_status = false;
                 else
