@@ -45,7 +45,7 @@ namespace Constructor.UIForms
         {
             this.InitializeComponent();
             this.Resources = System.Windows.Application.Current.Resources;
-            this.Owner = (Window)(MainWindow)System.Windows.Application.Current.MainWindow;
+            this.Owner = (MainWindow)System.Windows.Application.Current.MainWindow;
             this.Объекты.Items.Clear();
         }
 
@@ -64,7 +64,7 @@ namespace Constructor.UIForms
             {
                 DeskControlGroup obj = objList[index] as DeskControlGroup;
                 if (obj != null)
-                    AddItemToList(obj.группаУправления.IconImage, obj.группаУправления.DisplayName, (object)obj);
+                    AddItemToList(obj.группаУправления.IconImage, obj.группаУправления.DisplayName, obj);
             }
         }
 
@@ -80,13 +80,13 @@ namespace Constructor.UIForms
             {
                 DeskDirection obj1 = objList[index] as DeskDirection;
                 if (obj1 != null)
-                    AddItemToList(obj1.направление.IconImage, obj1.направление.DisplayName, (object)obj1);
+                    AddItemToList(obj1.направление.IconImage, obj1.направление.DisplayName, obj1);
                 DeskChapter obj2 = objList[index] as DeskChapter;
                 if (obj2 != null)
-                    AddItemToList(obj2.раздел.IconImage, obj2.раздел.DisplayName, (object)obj2);
+                    AddItemToList(obj2.раздел.IconImage, obj2.раздел.DisplayName, obj2);
                 DeskZone obj3 = objList[index] as DeskZone;
                 if (obj3 != null)
-                    AddItemToList(obj3.зона.IconImage, obj3.зона.DisplayName, (object)obj3);
+                    AddItemToList(obj3.зона.IconImage, obj3.зона.DisplayName, obj3);
             }
         }
 
@@ -98,7 +98,7 @@ namespace Constructor.UIForms
             {
                 DeskDirection obj = objList[index] as DeskDirection;
                 if (obj != null)
-                    AddItemToList(obj.направление.IconImage, obj.направление.DisplayName, (object)obj);
+                    AddItemToList(obj.направление.IconImage, obj.направление.DisplayName, obj);
             }
         }
 
@@ -114,7 +114,7 @@ namespace Constructor.UIForms
             {
                 BaseDevContextClass obj = objList[index] as BaseDevContextClass;
                 if (obj != null)
-                    AddItemToList(obj.IconImage, obj.ItemText, (object)obj);
+                    AddItemToList(obj.IconImage, obj.ItemText, obj);
             }
 
             Объекты.SelectionMode = SelectionMode.Single;
@@ -135,7 +135,7 @@ namespace Constructor.UIForms
                     {
                         DeskZone obj = objList[index] as DeskZone;
                         if (obj != null)
-                            AddItemToList(obj.зона.IconImage, obj.зона.DisplayName, (object)obj);
+                            AddItemToList(obj.зона.IconImage, obj.зона.DisplayName, obj);
                     }
                     break;
                 case AddFromDeskDirectionFilters.AddToControlNodes:
@@ -143,7 +143,7 @@ namespace Constructor.UIForms
                     {
                         BaseDevContextClass obj = objList[index] as BaseDevContextClass;
                         if (obj != null && obj.Visibility == swVisibility.Visible)
-                            AddItemToList(obj.IconImage, obj.ItemText, (object)obj);
+                            AddItemToList(obj.IconImage, obj.ItemText, obj);
                     }
                     break;
             }
@@ -154,16 +154,16 @@ namespace Constructor.UIForms
             Initialize();
             // Replaces the owner set in Initialize with the window that hosts the zone, so the
             // dialog centres on it.
-            this.Owner = Window.GetWindow((DependencyObject)deskZone);
+            this.Owner = Window.GetWindow(deskZone);
             List<object> objList = UIHelpers.GetZoneAccessableObjects(deskZone);
             for (int index = 0; index < objList.Count; ++index)
             {
                 BaseDevContextClass obj = objList[index] as BaseDevContextClass;
                 if (obj != null)
-                    AddItemToList(obj.IconImage, obj.ItemText, (object)obj);
+                    AddItemToList(obj.IconImage, obj.ItemText, obj);
                 DeskZone obj1 = objList[index] as DeskZone;
                 if (obj1 != null)
-                    AddItemToList(obj1.зона.IconImage, obj1.зона.DisplayName, (object)obj1);
+                    AddItemToList(obj1.зона.IconImage, obj1.зона.DisplayName, obj1);
             }
         }
 

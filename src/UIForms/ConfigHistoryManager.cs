@@ -305,7 +305,7 @@ namespace Constructor.UIForms
 
                 // Перемещаем фокус — лучше перевести на само окно или на следующий элемент
                 var window = Window.GetWindow(focusedElement);
-                (window as UIElement)?.Focus();
+                window?.Focus();
             }
         }
         public static void Undo()

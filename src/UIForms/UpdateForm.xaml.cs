@@ -409,7 +409,7 @@ namespace Constructor.UIForms
                         {
                             // 4. Разбор ответа (структура VTS_CTR + VTS_IDD)
                             VtsCtr response = dataout.ToStructure<VtsCtr>(0);
-                            VtsIdd iddData = dataout.ToStructure<VtsIdd>((int)Marshal.SizeOf(typeof(VtsCtr)));
+                            VtsIdd iddData = dataout.ToStructure<VtsIdd>(Marshal.SizeOf(typeof(VtsCtr)));
 
                             // 5. Обновление UI. Используем Dispatcher для корректной работы с ObservableCollection
                             Application.Current.Dispatcher.Invoke(() =>
@@ -746,7 +746,7 @@ namespace Constructor.UIForms
                                 // with ERR 0. The version shown then comes from this fresh reply.
                                 if (response.CMD == UchCmds.R_IDD && response.ERR == 0)
                                 {
-                                    VtsIdd iddData = dataout.ToStructure<VtsIdd>((int)Marshal.SizeOf(typeof(VtsCtr)));
+                                    VtsIdd iddData = dataout.ToStructure<VtsIdd>(Marshal.SizeOf(typeof(VtsCtr)));
 
                                     Application.Current.Dispatcher.Invoke(() =>
                                     {
