@@ -21,20 +21,20 @@ namespace Constructor.UIForms
         /// </summary>
         void AddItemToList(ImageSource imgsrc, string text, object obj)
         {
-            ListViewItem item1 = new ListViewItem();
+            ListViewItem item = new ListViewItem();
             StackPanel stackPanel = new StackPanel();
             stackPanel.Orientation = Orientation.Horizontal;
-            System.Windows.Controls.Image image1 = new System.Windows.Controls.Image();
-            image1.Source = imgsrc;
-            stackPanel.Children.Add(image1);
+            System.Windows.Controls.Image image = new System.Windows.Controls.Image();
+            image.Source = imgsrc;
+            stackPanel.Children.Add(image);
             TextBlock textBlock = new TextBlock();
             textBlock.Text = text;
             stackPanel.Children.Add(textBlock);
-            item1.Content = stackPanel;
+            item.Content = stackPanel;
             // The selected domain object travels in Tag, so callers read the chosen items from Tag
             // rather than from the row content.
-            item1.Tag = obj;
-            this.Объекты.Items.Add(item1);
+            item.Tag = obj;
+            this.Объекты.Items.Add(item);
         }
 
         /// <summary>
@@ -78,15 +78,15 @@ namespace Constructor.UIForms
             List<object> objList = UIHelpers.GetControlGroupAccessableObjects(deskControlGroup, type);
             for (int index = 0; index < objList.Count; ++index)
             {
-                DeskDirection obj1 = objList[index] as DeskDirection;
-                if (obj1 != null)
-                    AddItemToList(obj1.направление.IconImage, obj1.направление.DisplayName, obj1);
-                DeskChapter obj2 = objList[index] as DeskChapter;
-                if (obj2 != null)
-                    AddItemToList(obj2.раздел.IconImage, obj2.раздел.DisplayName, obj2);
-                DeskZone obj3 = objList[index] as DeskZone;
-                if (obj3 != null)
-                    AddItemToList(obj3.зона.IconImage, obj3.зона.DisplayName, obj3);
+                DeskDirection direction = objList[index] as DeskDirection;
+                if (direction != null)
+                    AddItemToList(direction.направление.IconImage, direction.направление.DisplayName, direction);
+                DeskChapter chapter = objList[index] as DeskChapter;
+                if (chapter != null)
+                    AddItemToList(chapter.раздел.IconImage, chapter.раздел.DisplayName, chapter);
+                DeskZone zone = objList[index] as DeskZone;
+                if (zone != null)
+                    AddItemToList(zone.зона.IconImage, zone.зона.DisplayName, zone);
             }
         }
 
@@ -161,9 +161,9 @@ namespace Constructor.UIForms
                 BaseDevContextClass obj = objList[index] as BaseDevContextClass;
                 if (obj != null)
                     AddItemToList(obj.IconImage, obj.ItemText, obj);
-                DeskZone obj1 = objList[index] as DeskZone;
-                if (obj1 != null)
-                    AddItemToList(obj1.зона.IconImage, obj1.зона.DisplayName, obj1);
+                DeskZone zone = objList[index] as DeskZone;
+                if (zone != null)
+                    AddItemToList(zone.зона.IconImage, zone.зона.DisplayName, zone);
             }
         }
 
