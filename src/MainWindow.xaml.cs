@@ -1092,16 +1092,16 @@ namespace Constructor
             // from an earlier exchange.
             Hid.HidD_FlushQueue(m_MonitorWindow.USBHandle);
 
-            DateTime dtt1 = DateTime.Now;
+            DateTime sentTime = DateTime.Now;
 
 
-            if (USBCommands.SetRequest(m_MonitorWindow.USBHandle, dtt1))
+            if (USBCommands.SetRequest(m_MonitorWindow.USBHandle, sentTime))
             {
-                DateTime dtt2 = USBCommands.GetRequest(m_MonitorWindow.USBHandle);
+                DateTime deviceTime = USBCommands.GetRequest(m_MonitorWindow.USBHandle);
                 // The clock counts as synchronized only if the value read back has exactly the
                 // same ticks as the value sent. Any rounding on the device side is reported as
                 // failure.
-                operation_status = (dtt1.Ticks == dtt2.Ticks);
+                operation_status = (sentTime.Ticks == deviceTime.Ticks);
             }
             else
                 operation_status = false;
