@@ -1019,8 +1019,6 @@ namespace Constructor
 
         private void btnOpen_Click(object sender, RoutedEventArgs e)
         {
-            Window window = Window.GetWindow(Application.Current.MainWindow);
-
             if (!CheckUnsavedChangesWorkflow()) return;
 
             OpenFileDialog openFileDialog = new OpenFileDialog();
