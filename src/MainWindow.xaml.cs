@@ -1429,11 +1429,11 @@ namespace Constructor
 
         private void btnUsbUpdate_Click(object sender, RoutedEventArgs e)
         {
-            var updateFormВизуализатор = new UIForms.UpdateForm(m_MonitorWindow)
+            var updateForm = new UIForms.UpdateForm(m_MonitorWindow)
             {
                 Owner = this
             };
-            updateFormВизуализатор.ShowDialog();
+            updateForm.ShowDialog();
         }
 
         public void InitHistory()
