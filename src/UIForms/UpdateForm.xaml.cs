@@ -324,7 +324,6 @@ namespace Constructor.UIForms
             }
         }
 
-        // В классе UpdateForm:
         public string PackagePath
         {
             get => _packagePath;
