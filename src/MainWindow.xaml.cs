@@ -50,8 +50,6 @@ namespace Constructor
             InitializeComponent();
 
             App.LanguageChanged += LanguageChanged;
-            // -устанавливаем язык приложения в соответствии с текущим языком
-            var language = App.Language;
 
             App.ThemeChange("Light");
 
