@@ -166,14 +166,4 @@ namespace Constructor.PropertyIF
 		}
 		#endregion
 	}
-
-	public class PropTextBoxEventArgs : EventArgs
-	{
-		private readonly string _value;
-		public PropTextBoxEventArgs(string value)
-		{
-			_value = value;
-		}
-		public string Value { get { return _value; } }
-	}
 }
