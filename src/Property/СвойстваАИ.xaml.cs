@@ -51,7 +51,7 @@ namespace Constructor.Property
                     ПеречислениеИсполнениеАИ newValueEnum;
                     // Content holds the enum value from x:Static in the XAML; prbУДП has no
                     // Content there, so a click on it returns at the next check.
-                    var newValue = (prb.Content as object);
+                    var newValue = prb.Content;
                     if (newValue is ПеречислениеИсполнениеАИ)
                         newValueEnum = (ПеречислениеИсполнениеАИ)newValue;
                     else

@@ -40,7 +40,7 @@ namespace Constructor.Property
         {
             // Each templated button carries its item through CommandParameter, so the jump goes to
             // that item's parent rather than the group's; a null parameter is ignored.
-            if ((sender as Button) is Button btn && btn.CommandParameter != null)
+            if (sender is Button btn && btn.CommandParameter != null)
                 UIHelpers.SelectParentAccessor(btn.CommandParameter);
         }
     }

@@ -25,7 +25,7 @@ namespace Constructor.Property
             var bindingGetTMKeyIsEnable = new Binding();
             // Requires Application.Current.MainWindow to be a MainWindow; with any other window
             // this line throws.
-            bindingGetTMKeyIsEnable.Source = ((Window.GetWindow(Application.Current.MainWindow) as MainWindow) as MainWindow).btnUsbDownload;
+            bindingGetTMKeyIsEnable.Source = (Window.GetWindow(Application.Current.MainWindow) as MainWindow).btnUsbDownload;
             bindingGetTMKeyIsEnable.Path = new PropertyPath("IsEnabled");
             // OneWay because this button must never change the state of the USB button.
             bindingGetTMKeyIsEnable.Mode = BindingMode.OneWay;
