@@ -55,9 +55,7 @@ namespace Constructor.Property
             {
                 // The count comes from the numeric box; ал.Add decides how addresses are assigned
                 // and what happens for zero.
-                var CountAUnits = nudAddCounts.Value;
-
-                ал.Add(CountAUnits);
+                ал.Add(nudAddCounts.Value);
             }
         }
 

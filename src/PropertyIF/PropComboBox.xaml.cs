@@ -86,8 +86,6 @@ namespace Constructor.PropertyIF
 
             var text = $"Изменение {paramDesc}: '{oldText}' -> '{newText}'";
 
-            var currentCombo = cb;
-
             ConfigHistoryManager.PlaceCommand(text,
                 () => // undo
                 {
@@ -95,18 +93,18 @@ namespace Constructor.PropertyIF
                     // UpdateTarget.
                     context.GetType().GetProperty(propName)?.SetValue(context, oldValue);
                     // Обновляем TwoWay-binding
-                    System.Windows.Data.BindingOperations.GetBindingExpression(currentCombo, Selector.SelectedValueProperty)?.UpdateTarget();
+                    System.Windows.Data.BindingOperations.GetBindingExpression(cb, Selector.SelectedValueProperty)?.UpdateTarget();
                     // Явная синхронизация UI через вызов SelectionChanged с обратными аргументами
-                    currentCombo.RaiseEvent(new SelectionChangedEventArgs(Selector.SelectionChangedEvent, e.AddedItems, e.RemovedItems));
+                    cb.RaiseEvent(new SelectionChangedEventArgs(Selector.SelectionChangedEvent, e.AddedItems, e.RemovedItems));
                 },
                 () => // redo
                 {
                     // Redo mirrors undo with the new value.
                     context.GetType().GetProperty(propName)?.SetValue(context, newValue);
                     // Обновляем TwoWay-binding
-                    System.Windows.Data.BindingOperations.GetBindingExpression(currentCombo, Selector.SelectedValueProperty)?.UpdateTarget();
+                    System.Windows.Data.BindingOperations.GetBindingExpression(cb, Selector.SelectedValueProperty)?.UpdateTarget();
                     // Явная синхронизация UI через вызов SelectionChanged
-                    currentCombo.RaiseEvent(new SelectionChangedEventArgs(Selector.SelectionChangedEvent, e.RemovedItems, e.AddedItems));
+                    cb.RaiseEvent(new SelectionChangedEventArgs(Selector.SelectionChangedEvent, e.RemovedItems, e.AddedItems));
                 }, icon);
         }
     }

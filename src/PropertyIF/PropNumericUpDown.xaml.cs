@@ -319,9 +319,8 @@ namespace Constructor.PropertyIF
 		{
 			var textbox = sender as TextBox;
 			var newInput = textbox.Text.Insert(textbox.SelectionStart, e.Text);
-			int tmpInt = 0;
 
-			e.Handled = !int.TryParse(newInput, out tmpInt);
+			e.Handled = !int.TryParse(newInput, out _);
 		}
 		#endregion
 	}

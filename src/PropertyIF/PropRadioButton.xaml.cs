@@ -105,10 +105,9 @@ namespace Constructor.PropertyIF
             if (be == null || be.ParentBinding == null) return;
 
             string propName = be.ParentBinding.Path.Path; 
-            var oldVal = context.GetType().GetProperty(propName)?.GetValue(context);
             
-            // Сохраняем (теперь "Чистый Enum")
-            _cachedOldValueEnum = oldVal;
+            // Сохраняем (чистый Enum)
+            _cachedOldValueEnum = context.GetType().GetProperty(propName)?.GetValue(context);
         }
 
         // Событие Checked срабатывает ПОСЛЕ того как IsChecked уже TRUE!
