@@ -23,23 +23,23 @@ namespace Constructor.Property
 
             // Edits the shared UIHelpers.int_aunit template without undo, because it is not part
             // of the configuration tree.
-            var a = new СвойстваАИ(ref UIHelpers.int_aunit, false);
+            var свойстваАИ = new СвойстваАИ(ref UIHelpers.int_aunit, false);
             // Address and help area are hidden; each added detector gets its own address from the
             // line.
-            a.nudAddress.Visibility = Visibility.Collapsed;
-            a.ПолеКомментария.Visibility = Visibility.Collapsed;
-            (a.BaseBorder.Visibility,
-             a.HelpBorder.Visibility,
-             a.HelpSplitter.Visibility) = (Visibility.Collapsed,
-                                           Visibility.Collapsed,
-                                           Visibility.Collapsed);
+            свойстваАИ.nudAddress.Visibility = Visibility.Collapsed;
+            свойстваАИ.ПолеКомментария.Visibility = Visibility.Collapsed;
+            (свойстваАИ.BaseBorder.Visibility,
+             свойстваАИ.HelpBorder.Visibility,
+             свойстваАИ.HelpSplitter.Visibility) = (Visibility.Collapsed,
+                                                    Visibility.Collapsed,
+                                                    Visibility.Collapsed);
             // Min heights are cleared so the embedded panel shrinks to its content instead of the
             // 150-pixel minimum of its rows.
-            a.gRow0.MinHeight = 0; a.gRow1.MinHeight = 0; a.gRow2.MinHeight = 0;
+            свойстваАИ.gRow0.MinHeight = 0; свойстваАИ.gRow1.MinHeight = 0; свойстваАИ.gRow2.MinHeight = 0;
             // The negative bottom margin pulls the following add controls up against the embedded
             // panel.
-            a.Margin = new Thickness(2, 2, 2, -2);
-            spAddPanel.Children.Add(a);
+            свойстваАИ.Margin = new Thickness(2, 2, 2, -2);
+            spAddPanel.Children.Add(свойстваАИ);
 
             btAddImage.Source = ImageHelper.GetResourceImageSource("m_imgAdd_16x16");
         }

@@ -198,23 +198,23 @@ namespace Constructor.PropertyIF
 			string propName = binding.ParentBinding.Path.Path;
 
 			dynamic obj = context;
-			string objType = "параметра";
+			string objDescription = "параметра";
 			ImageSource icon = null;
 
 			// Dynamic access throws when the context lacks Адрес, Наименование or IconImage; the
 			// catch then labels the entry by the bound property name instead.
 			try
 			{
-				objType = string.Format("АИ №{0} '{1}'", obj.Адрес, obj.Наименование);
+				objDescription = string.Format("АИ №{0} '{1}'", obj.Адрес, obj.Наименование);
 				icon = obj.IconImage;
 			}
 			catch
 			{
-				objType = "свойства '" + propName + "'";
+				objDescription = "свойства '" + propName + "'";
 			}
 			string параметр = !string.IsNullOrEmpty(ValueName) ? ValueName : propName;
 			ConfigHistoryManager.PlaceCommand(
-				string.Format("Изменение параметра '{0}' для {1}: {2} -> {3}", параметр, objType, oldVal, newVal),
+				string.Format("Изменение параметра '{0}' для {1}: {2} -> {3}", параметр, objDescription, oldVal, newVal),
 				() => { context.GetType().GetProperty(propName)?.SetValue(context, oldVal); this.Value = oldVal; if (txtNum != null) { txtNum.Text = oldVal.ToString(); } }, 
 				() => { context.GetType().GetProperty(propName)?.SetValue(context, newVal); this.Value = newVal; if (txtNum != null) { txtNum.Text = newVal.ToString(); } },
 				icon
@@ -264,7 +264,7 @@ namespace Constructor.PropertyIF
 
 			// Caret position is saved before the text is rewritten, because assigning Text moves
 			// the caret.
-			int diff = txtNum.SelectionStart;
+			int caretPosition = txtNum.SelectionStart;
 
 			if (int.TryParse(txtNum.Text, out num))
 			{
@@ -278,7 +278,7 @@ namespace Constructor.PropertyIF
 				}
 
 				txtNum.Text = num.ToString();
-				txtNum.SelectionStart = diff;
+				txtNum.SelectionStart = caretPosition;
 
 				Value = num;
 			}

@@ -61,21 +61,21 @@ namespace Constructor.PropertyIF
 			var context = this.DataContext;
 			if (context == null) return;
 			dynamic obj = context;
-			string objType = "параметра";
+			string propDescription = "параметра";
 			ImageSource icon = null;
 			try
 			{
-				objType = string.Format("имени зоны №{0}", obj.ZoneID);
+				propDescription = string.Format("имени зоны №{0}", obj.ZoneID);
 				icon = obj.IconImage;
 			}
 			catch
 			{
 				var binding = BindingOperations.GetBindingExpression(this, TextBox.TextProperty);
 				if (binding != null && binding.ParentBinding != null)
-					objType = "поля '" + binding.ParentBinding.Path.Path + "'";
+					propDescription = "поля '" + binding.ParentBinding.Path.Path + "'";
 			}
 			ConfigHistoryManager.PlacePropertyCommand(
-				this, _oldText, newText, objType, icon, 
+				this, _oldText, newText, propDescription, icon, 
 				(value) => 
 				{ 
 					try
