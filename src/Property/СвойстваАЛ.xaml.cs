@@ -34,7 +34,7 @@ namespace Constructor.Property
                                                     Visibility.Collapsed,
                                                     Visibility.Collapsed);
             // Min heights are cleared so the embedded panel shrinks to its content instead of the
-            // 150-pixel minimum of its rows.
+            // minimum heights of its rows.
             свойстваАИ.gRow0.MinHeight = 0; свойстваАИ.gRow1.MinHeight = 0; свойстваАИ.gRow2.MinHeight = 0;
             // The negative bottom margin pulls the following add controls up against the embedded
             // panel.

@@ -130,7 +130,7 @@ namespace Constructor.PropertyIF
 
             string propName = be.ParentBinding.Path.Path; 
             
-            // Новое значение (то, что выбрали) — теперь "чистый Enum"
+            // Новое значение (то, что выбрали) — "чистый Enum"
             object newValueEnum = this.Content; 
             object oldValueEnum = _cachedOldValueEnum;
             // The cache is cleared so a later programmatic check cannot reuse an old capture.
