@@ -37,10 +37,10 @@ namespace Constructor.PropertyIF
 		#region Constructors
 		public PropTextBox()
 		{
-			TextChanged += TxtNum_TextChanged;
+			TextChanged += PropTextBox_TextChanged;
 
-			Loaded += UserControl_Loaded;
-			PreviewTextInput += TxtNum_PreviewTextInput;
+			Loaded += PropTextBox_Loaded;
+			PreviewTextInput += PropTextBox_PreviewTextInput;
 			GotFocus += PropTextBox_GotFocus;
 			LostFocus += PropTextBox_LostFocus;
 		}
@@ -99,7 +99,7 @@ namespace Constructor.PropertyIF
 		/// Each '"' becomes '\'', with the caret placed after the last replaced quote, e.g. a"b"c
 		/// becomes a'b'c with the caret at 4.
 		/// </summary>
-		private void TxtNum_TextChanged(object sender, TextChangedEventArgs e)
+		private void PropTextBox_TextChanged(object sender, TextChangedEventArgs e)
 		{
 			if (Text == null) return;
 			var r = new Regex("\"");
@@ -150,7 +150,7 @@ namespace Constructor.PropertyIF
 		/// Shows ExpressionText in the box on load; the resulting TextChanged writes it straight
 		/// back into ExpressionText.
 		/// </summary>
-		private void UserControl_Loaded(object sender, RoutedEventArgs e)
+		private void PropTextBox_Loaded(object sender, RoutedEventArgs e)
 		{
 			try
 			{
@@ -161,7 +161,7 @@ namespace Constructor.PropertyIF
 			}
 		}
 
-		private void TxtNum_PreviewTextInput(object sender, TextCompositionEventArgs e)
+		private void PropTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
 		{
 		}
 		#endregion
