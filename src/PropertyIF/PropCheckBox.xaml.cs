@@ -19,9 +19,9 @@ namespace Constructor.PropertyIF
             {
                 // Bold font marks a checked option; applied on Loaded because the named checkbox
                 // and its bound state are ready only then.
-                if (Button != null)
+                if (checkBox != null)
                 {
-                    BoldFontSetter(Button, IsChecked);
+                    BoldFontSetter(checkBox, IsChecked);
                 }
                 // The inherited DataContext is there only now, so the label is filled again here.
                 TextRegion.Text = FieldNameHelper.GetLocalizedDisplayName(DataContext, (string)Text);
