@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace Constructor.Desk
 {
     /// <summary>
-    /// Логика взаимодействия для additionaldesk.xaml
+    /// Логика взаимодействия для AdditionalDesk.xaml
     /// </summary>
     public partial class AdditionalDesk : UserControl
     {

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace Constructor.Desk
 {
     /// <summary>
-    /// Логика взаимодействия для maindesk.xaml
+    /// Логика взаимодействия для MainDesk.xaml
     /// </summary>
     public partial class MainDesk : UserControl
     {
