@@ -19,10 +19,10 @@ namespace Constructor.Desk
                             DependencyProperty.Register("ParentDirection", typeof(DeskChapter), typeof(DeskChapterContext));
 
         /// <summary>
-        /// The field is named IsChecked but the registered property name is "IsSelected"; the
-        /// setter below runs only when code assigns the wrapper, not when a binding sets the value.
+        /// The setter below runs only when code assigns the wrapper, not when a binding sets the
+        /// value.
         /// </summary>
-        public static readonly DependencyProperty IsCheckedProperty =
+        public static readonly DependencyProperty IsSelectedProperty =
                             DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskChapterContext));
 
         public DeskChapter ParentAccessor
@@ -33,10 +33,10 @@ namespace Constructor.Desk
 
         public bool IsSelected
         {
-            get => (bool)GetValue(IsCheckedProperty);
+            get => (bool)GetValue(IsSelectedProperty);
             set
             {
-                SetValue(IsCheckedProperty, value);
+                SetValue(IsSelectedProperty, value);
                 // Selecting pushes this tile's direction into the property window; deselecting
                 // leaves that window as it is.
                 if (value)

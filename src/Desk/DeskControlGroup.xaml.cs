@@ -24,14 +24,14 @@ namespace Constructor.Desk
         /// and styles call SetValue directly and skip this CLR setter, so the border and
         /// property-window side effects run only when the setter is used from code.
         /// </summary>
-        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskControlGroup));
+        public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskControlGroup));
         public static readonly DependencyProperty IsMinimizedProperty = DependencyProperty.Register("IsMinimized", typeof(bool), typeof(DeskControlGroup));
         public bool IsSelected
         {
-            get => (bool)GetValue(IsCheckedProperty); 
+            get => (bool)GetValue(IsSelectedProperty); 
             set
             {
-                SetValue(IsCheckedProperty, value);
+                SetValue(IsSelectedProperty, value);
                 if (value)
                 {
                     (Window.GetWindow(Application.Current.MainWindow) as MainWindow).ItemToPropertyWindow(ref группаУправления, true);

@@ -18,7 +18,7 @@ namespace Constructor.Desk
         public static readonly DependencyProperty ParentAccessorProperty =
                             DependencyProperty.Register("ParentAccessor", typeof(object), typeof(DeskControlGroupContext));
 
-        public static readonly DependencyProperty IsCheckedProperty =
+        public static readonly DependencyProperty IsSelectedProperty =
                             DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskControlGroupContext));
 
         public object ParentAccessor
@@ -29,10 +29,10 @@ namespace Constructor.Desk
 
         public bool IsSelected
         {
-            get => (bool)GetValue(IsCheckedProperty);
+            get => (bool)GetValue(IsSelectedProperty);
             set
             {
-                SetValue(IsCheckedProperty, value);
+                SetValue(IsSelectedProperty, value);
                 if (value)
                 {
                     // contextObject holds exactly one of zone, direction or section, set by the

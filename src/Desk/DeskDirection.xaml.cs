@@ -22,20 +22,16 @@ namespace Constructor.Desk
         public Направление направление = new Направление(ПеречислениеТипыНаправлений.Оповещения, "...");
         private readonly DoubleCollection dcNormal = new DoubleCollection() { 2, 0 };
         private readonly DoubleCollection dcDotted = new DoubleCollection() { 2, 2 };
-        /// <summary>
-        /// The property is registered under the name "IsSelected" even though its field is called
-        /// IsCheckedProperty.
-        /// </summary>
-        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskDirection));
+        public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskDirection));
         public bool IsSelected
         {
             get
             {
-                return (bool)GetValue(IsCheckedProperty);
+                return (bool)GetValue(IsSelectedProperty);
             }
             set
             {
-                SetValue(IsCheckedProperty, value);
+                SetValue(IsSelectedProperty, value);
                 // Only selection updates the property window. Deselecting just hides the border.
                 if (value)
                 {

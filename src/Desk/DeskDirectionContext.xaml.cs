@@ -18,7 +18,7 @@ namespace Constructor.Desk
         public static readonly DependencyProperty ParentDirectionProperty =
                             DependencyProperty.Register("ParentDirection", typeof(object), typeof(DeskDirectionContext));
 
-        public static readonly DependencyProperty IsCheckedProperty =
+        public static readonly DependencyProperty IsSelectedProperty =
                             DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskDirectionContext));
 
         public object ParentAccessor
@@ -29,10 +29,10 @@ namespace Constructor.Desk
 
         public bool IsSelected
         {
-            get => (bool)GetValue(IsCheckedProperty);
+            get => (bool)GetValue(IsSelectedProperty);
             set
             {
-                SetValue(IsCheckedProperty, value);
+                SetValue(IsSelectedProperty, value);
                 // Selecting shows the zone in the property window; deselecting leaves that window
                 // as it is.
                 if (value)

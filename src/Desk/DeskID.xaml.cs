@@ -24,12 +24,12 @@ namespace Constructor.Desk
         {
             get
             {
-                return (bool)GetValue(IsCheckedProperty);
+                return (bool)GetValue(IsSelectedProperty);
             }
 
             set
             {
-                SetValue(IsCheckedProperty, value);
+                SetValue(IsSelectedProperty, value);
                 if (value)
                 {
                     ((MainWindow)Window.GetWindow(Application.Current.MainWindow)).ItemToPropertyWindow(ref идентификатор, true);
@@ -532,11 +532,7 @@ namespace Constructor.Desk
             IsMinimized = !IsMinimized;
         }
 
-        /// <summary>
-        /// Registered under the name "IsSelected" while the field is named IsCheckedProperty;
-        /// bindings use "IsSelected".
-        /// </summary>
-        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskID));
+        public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskID));
         public static readonly DependencyProperty IsMinimizedProperty = DependencyProperty.Register("IsMinimized", typeof(bool), typeof(DeskID));
     }
 }

@@ -22,10 +22,10 @@ namespace Constructor.Desk
 
         public bool IsSelected
         {
-            get => (bool)GetValue(IsCheckedProperty);
+            get => (bool)GetValue(IsSelectedProperty);
             set
             {
-                SetValue(IsCheckedProperty, value);
+                SetValue(IsSelectedProperty, value);
                 // Selecting pushes the control group into the property window; deselecting leaves
                 // that window as it is.
                 if (value)
@@ -33,7 +33,7 @@ namespace Constructor.Desk
                 brSelectionBorder.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
             }
         }
-        public static readonly DependencyProperty IsCheckedProperty =
+        public static readonly DependencyProperty IsSelectedProperty =
             DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeskIDContext));
 
         public void Save()

@@ -127,16 +127,15 @@ namespace Constructor.DeskItems
         }
 
         /// <summary>
-        /// The registered name is "ChapterID" although the field is named DirectionIDProperty. The
-        /// setter also announces DisplayName, which shows the ID.
+        /// The setter also announces DisplayName, which shows the ID.
         /// </summary>
-        public static readonly DependencyProperty DirectionIDProperty = DependencyProperty.Register("ChapterID", typeof(int), typeof(Раздел));
+        public static readonly DependencyProperty ChapterIDProperty = DependencyProperty.Register("ChapterID", typeof(int), typeof(Раздел));
         public int ChapterID
         {
-            get => (int)GetValue(DirectionIDProperty);
+            get => (int)GetValue(ChapterIDProperty);
             set
             {
-                SetValue(DirectionIDProperty, value);
+                SetValue(ChapterIDProperty, value);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ChapterID)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName)));
             }
