@@ -107,8 +107,8 @@ namespace Constructor.Desk
                 группаУправления.Наименование = LoadCfg.ReadString(16);
                 BitField64 bits = LoadCfg.ExtractData();
                 группаУправления.ControlGroupID = bits.Unpack(10);
-                группаУправления.Тип = (ПеречислениеТипыГруппУправления)bits.Unpack<ПеречислениеТипыГруппУправления>();
-                группаУправления.НазначениеЗон = (ПеречислениеНазначениеГруппыУправленияЗоны)bits.Unpack<ПеречислениеНазначениеГруппыУправленияЗоны>();
+                группаУправления.Тип = bits.Unpack<ПеречислениеТипыГруппУправления>();
+                группаУправления.НазначениеЗон = bits.Unpack<ПеречислениеНазначениеГруппыУправленияЗоны>();
                 группаУправления.СнятьПоставить = bits.Unpack(1) != 0;
                 группаУправления.ПускОстанов = bits.Unpack(1) != 0;
                 группаУправления.АвтоматикаОтклВкл = bits.Unpack(1) != 0;
@@ -124,11 +124,11 @@ namespace Constructor.Desk
         /// </summary>
         public void Save()
         {
-            SaveCfg.OpenRootObject((BaseDeskClass)this);
+            SaveCfg.OpenRootObject(this);
             SaveCfg.PutElement("Наименование", группаУправления.Наименование, 16);
             SaveCfg.PutElement("ControlGroupID", группаУправления.ControlGroupID, 10);
-            SaveCfg.PutElement("Тип", (Enum)группаУправления.Тип);
-            SaveCfg.PutElement("НазначениеЗон", (Enum)группаУправления.НазначениеЗон);
+            SaveCfg.PutElement("Тип", группаУправления.Тип);
+            SaveCfg.PutElement("НазначениеЗон", группаУправления.НазначениеЗон);
             SaveCfg.PutElement("СнятьПоставить", группаУправления.СнятьПоставить);
             SaveCfg.PutElement("ПускОстанов", группаУправления.ПускОстанов);
             SaveCfg.PutElement("АвтоматикаОтклВкл", группаУправления.АвтоматикаОтклВкл);
@@ -275,7 +275,7 @@ namespace Constructor.Desk
         {
             for (int d = 0; d < группаУправления.ParentAccessorsList.Count; d++)
             {
-                if ((группаУправления.ParentAccessorsList[d] as DeskID) is DeskID id)
+                if (группаУправления.ParentAccessorsList[d] is DeskID id)
                     id.RemoveDependency(this);
             }
 
@@ -436,7 +436,7 @@ namespace Constructor.Desk
         }
         public void RemoveDependency(DeskZone dz)
         {
-            var dcp = (DeskControlGroupContext)null;
+            DeskControlGroupContext dcp = null;
             for (int d = 0; d < spDependenciesContent.Children.Count; d++)
                 if (spDependenciesContent.Children[d] is DeskControlGroupContext dcg)
                     if (dcg.contextObject == dz)
@@ -458,7 +458,7 @@ namespace Constructor.Desk
         }
         public void RemoveDependency(DeskDirection dd)
         {
-            var dcp = (DeskControlGroupContext)null;
+            DeskControlGroupContext dcp = null;
             for (int d = 0; d < spDependenciesContent.Children.Count; d++)
                 if (spDependenciesContent.Children[d] is DeskControlGroupContext dcg)
                     if (dcg.contextObject == dd)

@@ -37,15 +37,15 @@ namespace Constructor.Desk
                 {
                     // contextObject holds exactly one of zone, direction or section, set by the
                     // constructor used, so at most one branch runs.
-                    if (contextObject as DeskZone is DeskZone z)
+                    if (contextObject is DeskZone z)
                     {
                         (Window.GetWindow(Application.Current.MainWindow) as MainWindow).ItemToPropertyWindow(ref z.зона, true);
                     }
-                    if (contextObject as DeskDirection is DeskDirection d)
+                    if (contextObject is DeskDirection d)
                     {
                         (Window.GetWindow(Application.Current.MainWindow) as MainWindow).ItemToPropertyWindow(ref d.направление, true);
                     }
-                    if (contextObject as DeskChapter is DeskChapter c)
+                    if (contextObject is DeskChapter c)
                     {
                         (Window.GetWindow(Application.Current.MainWindow) as MainWindow).ItemToPropertyWindow(ref c.раздел, true);
                     }

@@ -97,9 +97,9 @@ namespace Constructor.Desk
                 направление.Наименование = LoadCfg.ReadString(16);
                 BitField64 fdata = LoadCfg.ExtractData();
                 направление.DirectionID = fdata.Unpack(10);
-                направление.Тип = (ПеречислениеТипыНаправлений)fdata.Unpack<ПеречислениеТипыНаправлений>();
-                направление.Назначение = (ПеречислениеНазначениеНаправления)fdata.Unpack<ПеречислениеНазначениеНаправления>();
-                направление.ОпцииДУ = (ПеречислениеОпцииДУ)fdata.Unpack<ПеречислениеОпцииДУ>();
+                направление.Тип = fdata.Unpack<ПеречислениеТипыНаправлений>();
+                направление.Назначение = fdata.Unpack<ПеречислениеНазначениеНаправления>();
+                направление.ОпцииДУ = fdata.Unpack<ПеречислениеОпцииДУ>();
                 направление.ВремяРаботы = fdata.Unpack(9);
                 направление.Задержка = fdata.Unpack(9);
             }
@@ -418,13 +418,13 @@ namespace Constructor.Desk
             var savedControlNodes = ConfigHistoryManager.BackupInternalPanel<DeskContext>(
                 spControlNodesContent.Children,
                 dc => dc.device != null,
-                dc => (object)dc.device,
+                dc => dc.device,
                 this);
 
             var savedDependencies = ConfigHistoryManager.BackupInternalPanel<DeskDirectionContext>(
                 spDependenciesContent.Children,
                 ddc => ddc.zone != null,
-                ddc => (object)ddc.zone.зона.ParentAccessorsList,
+                ddc => ddc.zone.зона.ParentAccessorsList,
                 this);
 
             // The parent list is snapshotted before RemoveSelf, because RemoveSelf replaces it

@@ -121,9 +121,9 @@ namespace Constructor.Desk
                 идентификатор.КлючТМ = USBCommands.TMKeyToCharArray(LoadCfg.ReadBytes(8), 0);
                 BitField64 расширенныйAdvParam = LoadCfg.ExtractData();
                 идентификатор.ID = расширенныйAdvParam.Unpack(10);
-                идентификатор.Тип = (ПеречислениеТипИдентификатора)расширенныйAdvParam.Unpack<ПеречислениеТипИдентификатора>();
-                идентификатор.Опции = (ПеречислениеОпцииИдентификатора)расширенныйAdvParam.Unpack<ПеречислениеОпцииИдентификатора>();
-                идентификатор.Назначение = (ПеречислениеНазначениеИдентификатора)расширенныйAdvParam.Unpack<ПеречислениеНазначениеИдентификатора>();
+                идентификатор.Тип = расширенныйAdvParam.Unpack<ПеречислениеТипИдентификатора>();
+                идентификатор.Опции = расширенныйAdvParam.Unpack<ПеречислениеОпцииИдентификатора>();
+                идентификатор.Назначение = расширенныйAdvParam.Unpack<ПеречислениеНазначениеИдентификатора>();
             }
             LoadCfg.ParseFile(Deserialize);
             // A freshly loaded identifier always starts collapsed, whatever it contains.
