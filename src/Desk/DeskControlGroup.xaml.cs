@@ -346,8 +346,7 @@ namespace Constructor.Desk
 
         private void MiDelete_Click(object sender, RoutedEventArgs e)
         {
-            var this_ = this;
-            var visualBackup = ConfigHistoryManager.BackupVisualPosition(this_);
+            var visualBackup = ConfigHistoryManager.BackupVisualPosition(this);
             // A group that is not inside a panel has no position to restore, so no delete or
             // history command is made.
             if (visualBackup.parentPanel == null) return;
@@ -362,7 +361,7 @@ namespace Constructor.Desk
                     if (dcgc.contextObject is DeskChapter dc) return dc.раздел.ParentAccessorsList;
                     return null;
                 },
-                currentThis: this_);
+                currentThis: this);
 
             // Accessors and connections are backed up before RemoveSelf, because RemoveSelf
             // empties ParentAccessorsList.

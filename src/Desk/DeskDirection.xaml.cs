@@ -35,8 +35,7 @@ namespace Constructor.Desk
                 // Only selection updates the property window. Deselecting just hides the border.
                 if (value)
                 {
-                    MainWindow mainWindow = Window.GetWindow(Application.Current.MainWindow) as MainWindow;
-                    mainWindow.ItemToPropertyWindow(ref направление, true);
+                    (Window.GetWindow(Application.Current.MainWindow) as MainWindow).ItemToPropertyWindow(ref направление, true);
                 }
                 brSelectionBorder.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
             }

@@ -333,18 +333,14 @@ namespace Constructor.Desk
         /// </summary>
         private void MiDelete_Click(object sender, RoutedEventArgs e)
         {
-            var self = this;
-
-            var visualBackup = ConfigHistoryManager.BackupVisualPosition(self);
-            
-            var parentPanel = visualBackup.Item1;
+            var visualBackup = ConfigHistoryManager.BackupVisualPosition(this);
             // An element not placed in any panel is not deleted and no history entry is made.
-            if (parentPanel == null) return;
+            if (visualBackup.parentPanel == null) return;
 
             var savedDependencies = ConfigHistoryManager.BackupInternalPanel<DeskIDContext>(spDependenciesContent.Children, 
                 ctrl => ctrl.deskControlGroup != null, 
                 ctrl => ctrl.deskControlGroup.группаУправления.ParentAccessorsList,
-                self);
+                this);
 
             RemoveSelf();
             ClearContext();
