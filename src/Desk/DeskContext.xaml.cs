@@ -66,10 +66,10 @@ namespace Constructor.Desk
         }
         private void BrZoneFiled_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var nv = (bool)e.NewValue;
+            var isMouseDirectlyOver = (bool)e.NewValue;
             // The outline turns dotted while the pointer is directly over the tile or one of its
             // parts, and solid again when it leaves.
-            brZoneFiled.StrokeDashArray = nv ? dcDotted : dcNormal;
+            brZoneFiled.StrokeDashArray = isMouseDirectlyOver ? dcDotted : dcNormal;
         }
 
         public void RemoveSelf(DeskContext adding = null)
@@ -150,8 +150,8 @@ namespace Constructor.Desk
 
                     if (oldParentAccessor is DeskZone oldZone)
                         oldZone.InvalidateCounters();
-                    else if (oldParentAccessor is DeskDirection oldRoot)
-                        oldRoot.InvalidateCounters();
+                    else if (oldParentAccessor is DeskDirection oldDirection)
+                        oldDirection.InvalidateCounters();
 
                     device.IsSelected = false;
                     IsSelected = true;

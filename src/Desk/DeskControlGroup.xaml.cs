@@ -491,12 +491,12 @@ namespace Constructor.Desk
         {
             if (tag == null) return null;
             DeskControlGroupContext DeskCntx = null;
-            if (tag is DeskZone DZenter)
-                DeskCntx = new DeskControlGroupContext(DZenter, this);
-            else if (tag is DeskDirection DDEnter)
-                DeskCntx = new DeskControlGroupContext(DDEnter, this);
-            else if (tag is DeskChapter DRaz)
-                DeskCntx = new DeskControlGroupContext(DRaz, this);
+            if (tag is DeskZone zone)
+                DeskCntx = new DeskControlGroupContext(zone, this);
+            else if (tag is DeskDirection direction)
+                DeskCntx = new DeskControlGroupContext(direction, this);
+            else if (tag is DeskChapter chapter)
+                DeskCntx = new DeskControlGroupContext(chapter, this);
 
 
             if (DeskCntx != null)

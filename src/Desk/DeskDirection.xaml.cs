@@ -216,7 +216,7 @@ namespace Constructor.Desk
             // handled.
             if (adding == null) adding = this;
             var parent = LogicalTreeHelper.GetParent(adding);
-            if (parent is StackPanel spc1) spc1.Children.Remove(adding);
+            if (parent is StackPanel sp) sp.Children.Remove(adding);
             if (parent is WrapPanel wp) wp.Children.Remove(adding);
             RemoveFromAccessors();
         }
@@ -262,18 +262,18 @@ namespace Constructor.Desk
         private void AddControlNodes()
         {
             UIHelpers.ClearSelection();
-            AddFromDesk invk = new AddFromDesk(this, AddFromDeskDirectionFilters.AddToControlNodes);
+            AddFromDesk dialog = new AddFromDesk(this, AddFromDeskDirectionFilters.AddToControlNodes);
             // ShowDialog returns a nullable bool, and Value reads it directly.
-            if (invk.ShowDialog().Value == true)
+            if (dialog.ShowDialog().Value == true)
             {
                 // The card is captured under its own name for the undo and redo lambdas, which may
                 // run long after this method returns.
                 var targetDirection = this;
                 var addedContexts = new List<DeskContext>();
                 
-                for (int sI = 0; sI < invk.Объекты.SelectedItems.Count; sI++)
+                for (int sI = 0; sI < dialog.Объекты.SelectedItems.Count; sI++)
                 {
-                    ListViewItem lvi = invk.Объекты.SelectedItems[sI] as ListViewItem;
+                    ListViewItem lvi = dialog.Объекты.SelectedItems[sI] as ListViewItem;
                     if (lvi != null)
                     {
                         DeskContext dc = AddControlNodeElenemt(lvi.Tag as BaseDevContextClass);
@@ -507,15 +507,15 @@ namespace Constructor.Desk
         private void Button_AddToDirections(object sender, RoutedEventArgs e)
         {
             IsSelected = true;
-            AddFromDesk invk = new AddFromDesk(this, AddFromDeskDirectionFilters.AddToDependencies);
-            if (invk.ShowDialog().Value)
+            AddFromDesk dialog = new AddFromDesk(this, AddFromDeskDirectionFilters.AddToDependencies);
+            if (dialog.ShowDialog().Value)
             {
                 var addedContexts = new List<DeskDirectionContext>();
-                for (int sI = 0; sI < invk.Объекты.SelectedItems.Count; sI++)
+                for (int sI = 0; sI < dialog.Объекты.SelectedItems.Count; sI++)
                 {
                     // Selected entries that are not ListViewItems tagged with a DeskZone are
                     // skipped.
-                    DeskZone dz = (invk.Объекты.SelectedItems[sI] as ListViewItem)?.Tag as DeskZone;
+                    DeskZone dz = (dialog.Объекты.SelectedItems[sI] as ListViewItem)?.Tag as DeskZone;
                     if (dz != null)
                     {
                         DeskDirectionContext ddc = AddDependenciesElenemt(dz);

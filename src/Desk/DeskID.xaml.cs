@@ -119,11 +119,11 @@ namespace Constructor.Desk
             {
                 идентификатор.Наименование = LoadCfg.ReadString(16);
                 идентификатор.КлючТМ = USBCommands.TMKeyToCharArray(LoadCfg.ReadBytes(8), 0);
-                BitField64 расширенныйAdvParam = LoadCfg.ExtractData();
-                идентификатор.ID = расширенныйAdvParam.Unpack(10);
-                идентификатор.Тип = расширенныйAdvParam.Unpack<ПеречислениеТипИдентификатора>();
-                идентификатор.Опции = расширенныйAdvParam.Unpack<ПеречислениеОпцииИдентификатора>();
-                идентификатор.Назначение = расширенныйAdvParam.Unpack<ПеречислениеНазначениеИдентификатора>();
+                BitField64 bits = LoadCfg.ExtractData();
+                идентификатор.ID = bits.Unpack(10);
+                идентификатор.Тип = bits.Unpack<ПеречислениеТипИдентификатора>();
+                идентификатор.Опции = bits.Unpack<ПеречислениеОпцииИдентификатора>();
+                идентификатор.Назначение = bits.Unpack<ПеречислениеНазначениеИдентификатора>();
             }
             LoadCfg.ParseFile(Deserialize);
             // A freshly loaded identifier always starts collapsed, whatever it contains.
@@ -210,8 +210,8 @@ namespace Constructor.Desk
 
         private void BrZoneFiled_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            bool flag = (bool)e.NewValue;
-            brZoneFiled.StrokeDashArray = flag ? dcDotted : dcNormal;
+            bool isMouseOver = (bool)e.NewValue;
+            brZoneFiled.StrokeDashArray = isMouseOver ? dcDotted : dcNormal;
         }
 
 
@@ -272,16 +272,16 @@ namespace Constructor.Desk
             {
                 adding = this;
             }
-            var uiElement = System.Windows.LogicalTreeHelper.GetParent(adding);
-            Panel panel1 = uiElement as System.Windows.Controls.StackPanel;
-            if (panel1 != null)
+            var parent = System.Windows.LogicalTreeHelper.GetParent(adding);
+            Panel stackPanel = parent as System.Windows.Controls.StackPanel;
+            if (stackPanel != null)
             {
-                panel1.Children.Remove(adding);
+                stackPanel.Children.Remove(adding);
             }
-            Panel panel2 = uiElement as System.Windows.Controls.WrapPanel;
-            if (panel2 != null)
+            Panel wrapPanel = parent as System.Windows.Controls.WrapPanel;
+            if (wrapPanel != null)
             {
-                panel2.Children.Remove(adding);
+                wrapPanel.Children.Remove(adding);
             }
         }
 
@@ -302,13 +302,13 @@ namespace Constructor.Desk
         /// </summary>
         private void Border_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            bool flag = (bool)e.NewValue;
+            bool isMouseOver = (bool)e.NewValue;
             if (!CanMaximized())
             {
-                flag = false;
+                isMouseOver = false;
             }
 
-            brMinimizingButton.Background = flag ? 
+            brMinimizingButton.Background = isMouseOver ? 
                 (System.Windows.Media.Brush)Application.Current.Resources["BackgroundButtonGradientBrush"] : GetMinimizedBackgroundVal();
         }
 
@@ -367,10 +367,10 @@ namespace Constructor.Desk
 
 
         /// <summary>
-        /// Removes only the first context bound to dz; the counter is refreshed even when none
+        /// Removes only the first context bound to dcg; the counter is refreshed even when none
         /// matched.
         /// </summary>
-        public void RemoveDependency(DeskControlGroup dz)
+        public void RemoveDependency(DeskControlGroup dcg)
         {
             DeskIDContext deskDevContext = null;
             for (int i = 0; i < spDependenciesContent.Children.Count; i++)
@@ -380,7 +380,7 @@ namespace Constructor.Desk
                 {
                     continue;
                 }
-                if (item.deskControlGroup == dz)
+                if (item.deskControlGroup == dcg)
                 {
                     deskDevContext = item;
                     break;

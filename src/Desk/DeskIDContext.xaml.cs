@@ -66,8 +66,8 @@ namespace Constructor.Desk
         {
             // Dotted stroke while the pointer is directly over any part of the zone, solid
             // otherwise.
-            bool br = (bool)e.NewValue;
-            brZoneFiled.StrokeDashArray = br ? dcDotted : dcNormal;
+            bool isMouseDirectlyOver = (bool)e.NewValue;
+            brZoneFiled.StrokeDashArray = isMouseDirectlyOver ? dcDotted : dcNormal;
         }
 
         private void ContextMenu_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)

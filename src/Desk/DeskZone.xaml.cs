@@ -256,8 +256,8 @@ namespace Constructor.Desk
 
             DependencyObject par = LogicalTreeHelper.GetParent(adding);
 
-            if (par is StackPanel whatParent)
-                whatParent.Children.Remove(adding);
+            if (par is StackPanel stackPanel)
+                stackPanel.Children.Remove(adding);
             if (par is WrapPanel wp)
                 wp.Children.Remove(adding);
 
