@@ -504,7 +504,7 @@ namespace Constructor.Desk
             return ddc;
         }
 
-        private void Button_AddToDirections(object sender, RoutedEventArgs e)
+        private void Button_AddToDependencies(object sender, RoutedEventArgs e)
         {
             IsSelected = true;
             AddFromDesk dialog = new AddFromDesk(this, AddFromDeskDirectionFilters.AddToDependencies);

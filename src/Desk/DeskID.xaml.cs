@@ -440,7 +440,7 @@ namespace Constructor.Desk
         }
 
         // Добавление в ДЕСК - группы управления
-        private void Button_AddToZones_Directions(object sender, RoutedEventArgs e)  // Кнопка "Добавить" для выбора зоны
+        private void Button_AddToControlGroups(object sender, RoutedEventArgs e)  // Кнопка "Добавить" для выбора зоны
         {
             IsSelected = true;
 
