@@ -91,18 +91,18 @@ namespace Constructor.DeskItems
 		}
 
 
-		public void RemoveAccessor(object dir)
+		public void RemoveAccessor(object accessor)
 		{
-			ParentAccessorsList.Remove(dir);
+			ParentAccessorsList.Remove(accessor);
 			PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("ParentAccessorsList"));
 		}
 		/// <summary>
 		/// A null accessor is not added, yet PropertyChanged is still raised.
 		/// </summary>
-		public void AddAccessor(object dir)
+		public void AddAccessor(object accessor)
 		{
-			if(dir != null)
-			ParentAccessorsList.Add(dir);
+			if(accessor != null)
+			ParentAccessorsList.Add(accessor);
 			PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("ParentAccessorsList"));
 		}
 

@@ -65,16 +65,16 @@ namespace Constructor.DeskItems
                 SetValue(ParentAccessorsListProperty, value);
             }
         }
-        public void RemoveAccessor(object dir)
+        public void RemoveAccessor(object accessor)
         {
             // Remove has no null guard here, unlike in Направление.
-            ParentAccessorsList.Remove(dir);
+            ParentAccessorsList.Remove(accessor);
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ParentAccessorsList)));
         }
-        public void AddAccessor(object dir)
+        public void AddAccessor(object accessor)
         {
-            if (dir != null)
-                ParentAccessorsList.Add(dir);
+            if (accessor != null)
+                ParentAccessorsList.Add(accessor);
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ParentAccessorsList)));
         }
 

@@ -170,21 +170,21 @@ namespace Constructor.DeskItems
             }
         }
 
-        public void RemoveAccessor(object dir)
+        public void RemoveAccessor(object accessor)
         {
             // The list is created lazily, so these methods work even if ParentAccessorsList was
             // set to null.
             if (ParentAccessorsList == null)
                 ParentAccessorsList = new List<object>();
-            ParentAccessorsList.Remove(dir);
+            ParentAccessorsList.Remove(accessor);
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ParentAccessorsList)));
         }
-        public void AddAccessor(object dir)
+        public void AddAccessor(object accessor)
         {
             if (ParentAccessorsList == null)
                 ParentAccessorsList = new List<object>();
-            if (dir != null)
-                ParentAccessorsList.Add(dir);
+            if (accessor != null)
+                ParentAccessorsList.Add(accessor);
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ParentAccessorsList)));
         }
 

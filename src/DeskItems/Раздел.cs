@@ -162,18 +162,18 @@ namespace Constructor.DeskItems
             deskChapter.Invalidate(deskChapter.IsMinimized);
 
         }
-        public void RemoveAccessor(object dir)
+        public void RemoveAccessor(object accessor)
         {
             // Removing an object that is not in the list is a no-op, but the change event is still
             // raised.
-            ParentAccessorsList.Remove(dir);
+            ParentAccessorsList.Remove(accessor);
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ParentAccessorsList)));
         }
-        public void AddAccessor(object dir)
+        public void AddAccessor(object accessor)
         {
             // Null is not added, yet listeners are notified either way.
-            if (dir != null)
-                ParentAccessorsList.Add(dir);
+            if (accessor != null)
+                ParentAccessorsList.Add(accessor);
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ParentAccessorsList)));
         }
 
