@@ -496,18 +496,15 @@ namespace Constructor.Desk
         }
         DeskChapterContext AddTechFlorsContext(ListViewItem lvi)
         {
-            DeskDirection dtag = lvi.Tag as DeskDirection;
-            return AddTechFlorsElenemt(dtag);
+            return AddTechFlorsElenemt(lvi.Tag as DeskDirection);
         }
         DeskChapterContext AddFlorsContext(ListViewItem lvi)
         {
-            DeskDirection dtag = lvi.Tag as DeskDirection;
-            return AddFlorsElenemt(dtag);
+            return AddFlorsElenemt(lvi.Tag as DeskDirection);
         }
         DeskChapterContext AddDirectionsContext(ListViewItem lvi)
         {
-            DeskDirection dtag = lvi.Tag as DeskDirection;
-            return AddDirectionsElenemt(dtag);
+            return AddDirectionsElenemt(lvi.Tag as DeskDirection);
         }
         public DeskChapterContext AddTechFlorsElenemt(DeskDirection dtag)
         {

@@ -146,13 +146,11 @@ namespace Constructor.Desk
                 Constructor.UIForms.ConfigHistoryManager.RestoreVisualPosition((parent, element, index));
                 if (oldParentAccessor != null)
                 {
-                    var oldAccessor = oldParentAccessor;
-                    var dir = currentDirection?.направление;
                     // Undo reinserts the tile, restores the accessor link and counters, then
                     // reopens the parent so the restored tile is visible.
-                    dir?.ParentAccessorsList?.Add(oldAccessor);
-                    oldAccessor.InvalidateCounters();
-                    oldAccessor.IsMinimized = false;
+                    currentDirection?.направление?.ParentAccessorsList?.Add(oldParentAccessor);
+                    oldParentAccessor.InvalidateCounters();
+                    oldParentAccessor.IsMinimized = false;
                 }
                 targetContext.IsSelected = true;
             };

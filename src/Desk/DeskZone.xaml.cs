@@ -294,8 +294,7 @@ namespace Constructor.Desk
         private DeskContext AddListViewElement(ListViewItem lvi)
         {
             if (lvi == null) return null;
-            BaseDevContextClass bdc = lvi.Tag as BaseDevContextClass;
-            return AddElenemt(bdc);
+            return AddElenemt(lvi.Tag as BaseDevContextClass);
         }
         /// <summary>
         /// Adding always expands the zone and recolours the toggle button, since the zone now has
