@@ -218,8 +218,7 @@ namespace Constructor.DeskItems
 			this.ParentAccessorsList = new List<object>();
 			this.ControlGroupID = UIHelpers.GetValidControlGroupID();
 
-			System.Windows.Controls.Image img = (System.Windows.Controls.Image)Application.Current.Resources["m_imgDirection_16x16"];
-			IconImage = img.Source;
+			IconImage = ((System.Windows.Controls.Image)Application.Current.Resources["m_imgDirection_16x16"]).Source;
 		}
 	}
 }

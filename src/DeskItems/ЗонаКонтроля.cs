@@ -121,11 +121,9 @@ namespace Constructor.DeskItems
             {
                 // For example, ZoneID 5 gives "005". Values of a thousand or more keep all their
                 // digits.
-                string strDir = Application.Current.Resources["m_имяЗК"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " "
+                return Application.Current.Resources["m_имяЗК"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " "
                                     + ZoneID.ToString("D3") + " "
                                     + Наименование;
-
-                return strDir;
             }
         }
 
@@ -135,9 +133,7 @@ namespace Constructor.DeskItems
             this.Наименование = Наименование;
             ZoneID = UI.UIHelpers.GetValidZoneID();
             ParentAccessorsList = new List<object>();
-            System.Windows.Controls.Image img;
-            img = (System.Windows.Controls.Image)Application.Current.Resources["m_imgZone_16x16"];
-            IconImage = img.Source;
+            IconImage = ((System.Windows.Controls.Image)Application.Current.Resources["m_imgZone_16x16"]).Source;
         }
     }
 }

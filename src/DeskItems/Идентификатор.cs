@@ -128,10 +128,9 @@ namespace Constructor.DeskItems
         {
             get
             {
-                string strDir = Application.Current.Resources["m_имяИ"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " "
+                return Application.Current.Resources["m_имяИ"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " "
                                     + ID.ToString("D3") + " "
                                     + Наименование;
-                return strDir;
             }
         }
 
@@ -146,9 +145,7 @@ namespace Constructor.DeskItems
             КлючТМ = (char[])ключТМ.Clone();
             ID = UI.UIHelpers.GetValidIDID();
 
-            System.Windows.Controls.Image img;
-            img = (System.Windows.Controls.Image)Application.Current.Resources["m_imgDirection_16x16"];
-            IconImage = img.Source;
+            IconImage = ((System.Windows.Controls.Image)Application.Current.Resources["m_imgDirection_16x16"]).Source;
         }
     }
 }

@@ -206,7 +206,7 @@ namespace Constructor.DeskItems
         {
             get
             {
-                string strOpts = "", strDir;
+                string strOpts = "";
                 // The floor label is added only for Дымоудаление. Other types get an empty string,
                 // and so no extra space.
                 if (Тип == ПеречислениеТипыНаправлений.Дымоудаление)
@@ -227,11 +227,9 @@ namespace Constructor.DeskItems
                     strOpts += " ";
                 }
 
-                strDir = Application.Current.Resources["m_имяН"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " " + strOpts
+                return Application.Current.Resources["m_имяН"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " " + strOpts
                                   + DirectionID.ToString("D3") + " "
                                   + Наименование;
-
-                return strDir;
             }
         }
 
@@ -243,9 +241,7 @@ namespace Constructor.DeskItems
             DirectionID = UI.UIHelpers.GetValidDirectionID();
             this.Наименование = Наименование;
             ParentAccessorsList = new List<object>();
-            System.Windows.Controls.Image img;
-            img = (System.Windows.Controls.Image)Application.Current.Resources["m_imgDirection_16x16"];
-            IconImage = img.Source;
+            IconImage = ((System.Windows.Controls.Image)Application.Current.Resources["m_imgDirection_16x16"]).Source;
         }
     }
 }

@@ -206,11 +206,9 @@ namespace Constructor.DeskItems
             get
             {
                 // The ID is padded to three digits, for example 42 gives "042".
-                string strDir = Application.Current.Resources["m_имяР"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " "
+                return Application.Current.Resources["m_имяР"] + " " + FieldNameHelper.GetLocalizedName(Тип) + " "
                                     + ChapterID.ToString("D3") + " "
                                     + Наименование;
-
-                return strDir;
             }
         }
 
@@ -225,9 +223,7 @@ namespace Constructor.DeskItems
             ChapterID = UI.UIHelpers.GetValidChapterID();
             ParentAccessorsList = new List<object>();
             this.deskChapter = deskChapter;
-            System.Windows.Controls.Image img;
-            img = (System.Windows.Controls.Image)Application.Current.Resources["m_imgChapter_16x16"];
-            IconImage = img.Source;
+            IconImage = ((System.Windows.Controls.Image)Application.Current.Resources["m_imgChapter_16x16"]).Source;
         }
     }
 }
