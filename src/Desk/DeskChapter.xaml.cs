@@ -439,7 +439,7 @@ namespace Constructor.Desk
         /// Returns "direction", "flor" or "tech" for the first panel holding a context of dir, or
         /// an empty string if none does. Only the first match is removed.
         /// </summary>
-        public string RemoveDeskChapter(DeskDirection dir)
+        public string RemoveDirection(DeskDirection dir)
         {
             DeskChapterContext itemToRemove = null;
             string parentName = "";

@@ -227,7 +227,7 @@ namespace Constructor.Desk
             {
                 if (направление.ParentAccessorsList[sI] is DeskChapter dkC)
                 {
-                    dkC.RemoveDeskChapter(this);
+                    dkC.RemoveDirection(this);
                 }
                 else if (направление.ParentAccessorsList[sI] is DeskControlGroup dkCG)
                 {
