@@ -135,8 +135,7 @@ namespace Constructor.Desk
             SaveCfg.OpenRootObject(SerializeContextType.DeskDirectionDependenciesContext, (byte)spDependenciesContent.Children.Count);
             for (int sI = 0; sI < spDependenciesContent.Children.Count; sI++)
             {
-                if ((spDependenciesContent.Children[sI] is DeskDirectionContext dDC) &&
-                    (dDC != null))
+                if (spDependenciesContent.Children[sI] is DeskDirectionContext dDC)
                 { dDC.Save(); }
             }
             SaveCfg.CloseRootObject();
