@@ -367,8 +367,8 @@ namespace Constructor.TreeItems
             var data     = LoadCfg.ExtractData();
             // Тип and Тактика are read in the same order Save writes them; each setter refreshes
             // the caption.
-            Тип          = (ПеречислениеТипПЦ)data.Unpack<ПеречислениеТипПЦ>();
-            Тактика      = (ПеречислениеТактикиПЦ)data.Unpack<ПеречислениеТактикиПЦ>();
+            Тип          = data.Unpack<ПеречислениеТипПЦ>();
+            Тактика      = data.Unpack<ПеречислениеТактикиПЦ>();
          }
          LoadCfg.ParseFile(Deserialize);
       }
@@ -487,7 +487,7 @@ namespace Constructor.TreeItems
             var data     = LoadCfg.ExtractData();
             // 9 is the packed width for UnitsCount and must match the width passed in Save.
             UnitsCount   = data.Unpack(9);
-            Тип          = (ПеречислениеТипАЛ)data.Unpack<ПеречислениеТипАЛ>();
+            Тип          = data.Unpack<ПеречислениеТипАЛ>();
          }
          LoadCfg.ParseFile(Deserialize);
       }

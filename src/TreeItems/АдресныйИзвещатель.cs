@@ -59,8 +59,8 @@ namespace Constructor.TreeItems
                 // The name is read as 16 characters, matching the width in Save.
                 Наименование = LoadCfg.ReadString(16);
                 BitField64 bitfieled = LoadCfg.ExtractData();
-                Тип = (ПеречислениеТипАИ)bitfieled.Unpack<ПеречислениеТипАИ>();
-                Исполнение = (ПеречислениеИсполнениеАИ)bitfieled.Unpack<ПеречислениеИсполнениеАИ>();
+                Тип = bitfieled.Unpack<ПеречислениеТипАИ>();
+                Исполнение = bitfieled.Unpack<ПеречислениеИсполнениеАИ>();
                 // The address takes 9 bits, matching the width used in Save, so it stays within
                 // 0..511.
                 Адрес = bitfieled.Unpack(9);

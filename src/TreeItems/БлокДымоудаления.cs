@@ -201,7 +201,7 @@ namespace Constructor.TreeItems
                 BitField64 bits = LoadCfg.ExtractData();
                 // In binary mode the type is packed in the data bitfield. It is applied quietly,
                 // so nothing goes into history.
-                SetTypeQuietly((ПеречислениеТипБДУ)bits.Unpack<ПеречислениеТипБДУ>());
+                SetTypeQuietly(bits.Unpack<ПеречислениеТипБДУ>());
             }
 
             LoadCfg.ParseFile(Deserialize);

@@ -43,7 +43,7 @@ namespace Constructor.TreeItems
             {
                 Наименование = LoadCfg.ReadString(16);
                 BitField64 bitfieled = LoadCfg.ExtractData();
-                Тип = (ПеречислениеТипВТС)bitfieled.Unpack<ПеречислениеТипВТС>();
+                Тип = bitfieled.Unpack<ПеречислениеТипВТС>();
             }
             LoadCfg.ParseFile(Deserialize);
         }

@@ -56,7 +56,7 @@ namespace Constructor.TreeItems
 				// order Save writes.
 				Наименование = LoadCfg.ReadString(16);
 				BitField64 bit = LoadCfg.ExtractData();
-				Тип = (ПеречислениеТипВход220В)bit.Unpack<ПеречислениеТипВход220В>();
+				Тип = bit.Unpack<ПеречислениеТипВход220В>();
 			}
 			LoadCfg.ParseFile(Deserialize);
 		}

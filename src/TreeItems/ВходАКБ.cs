@@ -45,7 +45,7 @@ namespace Constructor.TreeItems
 				// must match the order used in Save.
 				Наименование = LoadCfg.ReadString(16);
 				BitField64 bit = LoadCfg.ExtractData();
-				Тип = (ПеречислениеТипВходАКБ)bit.Unpack<ПеречислениеТипВходАКБ>();
+				Тип = bit.Unpack<ПеречислениеТипВходАКБ>();
 			}
 			LoadCfg.ParseFile(Deserialize);
 		}

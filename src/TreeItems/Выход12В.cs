@@ -49,7 +49,7 @@ namespace Constructor.TreeItems
 				// match Save field for field.
 				Наименование = LoadCfg.ReadString(16);
 				BitField64 bit = LoadCfg.ExtractData();
-				Тип = (ПеречислениеТипВыход12В)bit.Unpack<ПеречислениеТипВыход12В>();
+				Тип = bit.Unpack<ПеречислениеТипВыход12В>();
 			}
 			LoadCfg.ParseFile(Deserialize);
 		}

@@ -348,8 +348,8 @@ namespace Constructor.TreeItems
                 ID = deviceConfig.Unpack(10);
                 // Тип and Тактика go to the fields, as in Deserialize; slots bind once, at the
                 // node's end marker, with the loaded tactic.
-                _тип = (ПеречислениеТипКлапана)deviceConfig.Unpack<ПеречислениеТипКлапана>();
-                _тактика = (ПеречислениеТактикиКлапана)deviceConfig.Unpack<ПеречислениеТактикиКлапана>();
+                _тип = deviceConfig.Unpack<ПеречислениеТипКлапана>();
+                _тактика = deviceConfig.Unpack<ПеречислениеТактикиКлапана>();
 
                 ВремяРаботы = deviceConfig.Unpack(9);
                 Задержка = deviceConfig.Unpack(9);

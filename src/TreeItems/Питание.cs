@@ -47,7 +47,7 @@ namespace Constructor.TreeItems
 				// with Save.
 				Наименование = LoadCfg.ReadString(16);
 				BitField64 bit = LoadCfg.ExtractData();
-				Тип = (ПеречислениеТипПитание)bit.Unpack<ПеречислениеТипПитание>();
+				Тип = bit.Unpack<ПеречислениеТипПитание>();
 			}
 			LoadCfg.ParseFile(Deserialize);
 		}

@@ -171,14 +171,14 @@ namespace Constructor.TreeItems
                 Наименование = LoadCfg.ReadString(16);
                 BitField64 data = LoadCfg.ExtractData();
                 inum = data.Unpack(4);
-                Тип = (ПеречислениеТипРеле)data.Unpack<ПеречислениеТипРеле>();
+                Тип = data.Unpack<ПеречислениеТипРеле>();
                 Задержка = data.Unpack(9);
                 Работа = data.Unpack(9);
-                Тпт = (ПеречислениеТактикиРелеПТ)data.Unpack<ПеречислениеТактикиРелеПТ>();
-                Тпс = (ПеречислениеТактикиРелеПС)data.Unpack<ПеречислениеТактикиРелеПС>();
-                Ттехн = (ПеречислениеТактикиРелеТехн)data.Unpack<ПеречислениеТактикиРелеТехн>();
-                Тду = (ПеречислениеТактикиРелеДУ)data.Unpack<ПеречислениеТактикиРелеДУ>();
-                Тос = (ПеречислениеТактикиРелеОС)data.Unpack<ПеречислениеТактикиРелеОС>();
+                Тпт = data.Unpack<ПеречислениеТактикиРелеПТ>();
+                Тпс = data.Unpack<ПеречислениеТактикиРелеПС>();
+                Ттехн = data.Unpack<ПеречислениеТактикиРелеТехн>();
+                Тду = data.Unpack<ПеречислениеТактикиРелеДУ>();
+                Тос = data.Unpack<ПеречислениеТактикиРелеОС>();
                 // The hold flag is a single bit; any nonzero value means hold.
                 bFlorHold = data.Unpack(1) != 0;
             }

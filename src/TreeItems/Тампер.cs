@@ -43,7 +43,7 @@ namespace Constructor.TreeItems
                 Наименование = LoadCfg.ReadString(16);
 
                 BitField64 deviceConfig = LoadCfg.ExtractData();
-                Тип = (ПеречислениеТипТампера)deviceConfig.Unpack<ПеречислениеТипТампера>();
+                Тип = deviceConfig.Unpack<ПеречислениеТипТампера>();
             }
             LoadCfg.ParseFile(Deserialize);
         }

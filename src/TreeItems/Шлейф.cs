@@ -553,12 +553,12 @@ namespace Constructor.TreeItems
 				// between. Reordering or resizing one field shifts every field after it.
 				BitField64 bitField   = LoadCfg.ExtractData();
 				inum = bitField.Unpack(4);
-				Тип = (ПеречислениеТипШлейфа)bitField.Unpack<ПеречислениеТипШлейфа>();
-				Тшст = (ПеречислениеТактикиШСТ)bitField.Unpack<ПеречислениеТактикиШСТ>();
-				ТипБлокировочногоШСТ = (ПеречислениеТипБлокировочногоШСТ)bitField.Unpack<ПеречислениеТипБлокировочногоШСТ>();
-				КонтрольПоложенияШСТ = (ПеречислениеКонтрольПоложенияШСТ)bitField.Unpack<ПеречислениеКонтрольПоложенияШСТ>();
+				Тип = bitField.Unpack<ПеречислениеТипШлейфа>();
+				Тшст = bitField.Unpack<ПеречислениеТактикиШСТ>();
+				ТипБлокировочногоШСТ = bitField.Unpack<ПеречислениеТипБлокировочногоШСТ>();
+				КонтрольПоложенияШСТ = bitField.Unpack<ПеречислениеКонтрольПоложенияШСТ>();
 				УДП = bitField.Unpack(1) != 0;
-				Тшсп = (ПеречислениеТактикиШСП)bitField.Unpack<ПеречислениеТактикиШСП>();
+				Тшсп = bitField.Unpack<ПеречислениеТактикиШСП>();
 				ШПНС = bitField.Unpack(1) != 0;
 				Круглосуточный = bitField.Unpack(1) != 0;
 				ВремяПерезапроса = (ВремяПерезапросаШС)bitField.Unpack(9);
@@ -567,7 +567,7 @@ namespace Constructor.TreeItems
 				ВремяСнятияШСО = (ПеречислениеВремяСнятияШСО)bitField.Unpack(9);
 				ТихаяТревога = bitField.Unpack(1) != 0;
 				КонтрольСнятого = bitField.Unpack(1) != 0;
-				Тшсо = (ПеречислениеТактикиШСО)bitField.Unpack<ПеречислениеТактикиШСО>();
+				Тшсо = bitField.Unpack<ПеречислениеТактикиШСО>();
 				ОткрытаяДверь = bitField.Unpack(1) != 0;
 			}
 
