@@ -81,7 +81,7 @@ namespace Constructor.TreeItems
          // group.
          for (int i = 0; i < icount; i++)
          {
-            Реле r = new Реле((BaseTreeViewItemClass)basedevice, i);
+            Реле r = new Реле(basedevice, i);
             Items.Add(r);
          }
 
@@ -863,7 +863,7 @@ namespace Constructor.TreeItems
          tamper.RemoveSelfFromDesk();
          inPow.RemoveSelfFromDesk();
          if (Parent_item != null)
-            Parent_item.Items.Remove((object)this);
+            Parent_item.Items.Remove(this);
          ((MainWindow)Application.Current.MainWindow).UpdateRibbonButtonsEnabling();
       }
 

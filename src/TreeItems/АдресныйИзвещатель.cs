@@ -172,7 +172,7 @@ namespace Constructor.TreeItems
 
         private void Mi_ClickРаспространить(object sender, RoutedEventArgs e)
         {
-            if (Parent as BaseTreeViewItemClass is BaseTreeViewItemClass parentNode)
+            if (Parent is BaseTreeViewItemClass parentNode)
             {
                 int currentIndex = parentNode.Items.IndexOf(this);
                 // Сохраняем исходные параметры всех затрагиваемых АИ

@@ -76,7 +76,7 @@ namespace Constructor.TreeItems
 			IconImage = null;
 			Tag = this;
 			Тип = ПеречислениеТипВыход12В.Технологический;
-			IconImage = (ImageSource)ImageHelper.GetResourceImageSource("m_imgPowout_16x16");
+			IconImage = ImageHelper.GetResourceImageSource("m_imgPowout_16x16");
 			FontWeight = System.Windows.FontWeights.Normal;
 			TreeNameUpdate();
 			ContextMenu = new System.Windows.Controls.ContextMenu();

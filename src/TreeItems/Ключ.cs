@@ -389,7 +389,7 @@ namespace Constructor.TreeItems
                 ApplyKeyParameters(backupStates, currentSource);
             };
             
-            ConfigHistoryManager.PlaceCommand(undoCaption, restoreAction, actionRedo, ((dynamic)this).IconImage as ImageSource);
+            ConfigHistoryManager.PlaceCommand(undoCaption, restoreAction, actionRedo, IconImage);
         }
 
         private static void ApplyKeyParameters(List<KeyStateSnapshot> targets, Ключ source)

@@ -72,7 +72,7 @@ namespace Constructor.TreeItems
 			Tag = this;
 			// Unlike the other inputs, extra power starts as disabled.
 			Тип = ПеречислениеТипПитание.Отключен;
-			IconImage = (ImageSource)ImageHelper.GetResourceImageSource("m_imgPowin_16x16");
+			IconImage = ImageHelper.GetResourceImageSource("m_imgPowin_16x16");
 			FontWeight = System.Windows.FontWeights.Normal;
 			TreeNameUpdate();
 			ContextMenu = new System.Windows.Controls.ContextMenu();

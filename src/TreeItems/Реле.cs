@@ -328,8 +328,7 @@ namespace Constructor.TreeItems
                 {
                     ApplyRelayParameters(backupStates, currentSource);
                 };
-                var icon = ((dynamic)this).IconImage as System.Windows.Media.ImageSource;
-                ConfigHistoryManager.PlaceCommand(actionTitle, undo, redo, icon);
+                ConfigHistoryManager.PlaceCommand(actionTitle, undo, redo, IconImage);
             }
         }
 

@@ -404,7 +404,7 @@ namespace Constructor.TreeItems
 					description,
 					undoAction,
 					redoAction,
-					((dynamic)this).IconImage as ImageSource
+					IconImage
 				);
 			}
 		}
@@ -585,12 +585,12 @@ namespace Constructor.TreeItems
 			// above 511 would not fit.
 			SaveCfg.PutElement("Наименование", Наименование, 16);
 			SaveCfg.PutElement("inum", inum, 4);
-			SaveCfg.PutElement("Тип", (Enum)Тип);
-			SaveCfg.PutElement("Тшст", (Enum)Тшст);
-			SaveCfg.PutElement("ТипБлокировочногоШСТ", (Enum)ТипБлокировочногоШСТ);
-			SaveCfg.PutElement("КонтрольПоложенияШСТ", (Enum)КонтрольПоложенияШСТ);
+			SaveCfg.PutElement("Тип", Тип);
+			SaveCfg.PutElement("Тшст", Тшст);
+			SaveCfg.PutElement("ТипБлокировочногоШСТ", ТипБлокировочногоШСТ);
+			SaveCfg.PutElement("КонтрольПоложенияШСТ", КонтрольПоложенияШСТ);
 			SaveCfg.PutElement("УДП", УДП);
-			SaveCfg.PutElement("Тшсп", (Enum)Тшсп);
+			SaveCfg.PutElement("Тшсп", Тшсп);
 			SaveCfg.PutElement("ШПНС", ШПНС);
 			SaveCfg.PutElement("Круглосуточный", Круглосуточный);
 			SaveCfg.PutElement("ВремяПерезапроса", (int)ВремяПерезапроса, 9);
@@ -599,7 +599,7 @@ namespace Constructor.TreeItems
 			SaveCfg.PutElement("ВремяСнятияШСО", (int)ВремяСнятияШСО, 9);
 			SaveCfg.PutElement("ТихаяТревога", ТихаяТревога);
 			SaveCfg.PutElement("КонтрольСнятого", КонтрольСнятого);
-			SaveCfg.PutElement("Тшсо", (Enum)Тшсо);
+			SaveCfg.PutElement("Тшсо", Тшсо);
 			SaveCfg.PutElement("ОткрытаяДверь", ОткрытаяДверь);
 			// Child items are written inside this loop's root object, after its own fields and
 			// before CloseRootObject.
