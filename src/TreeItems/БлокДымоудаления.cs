@@ -90,10 +90,9 @@ namespace Constructor.TreeItems
                     afterSnapshot.RestoreAll(targetBlock);
                 };
 
-                // The label checks newTypeValue == 0 and treats 0 as Этажный, so any other value
-                // is labelled Технический.
+                // Any type other than Этажный is labelled Технический.
                 ConfigHistoryManager.PlaceCommand(
-                    $"изменения типа БДУ \"{targetBlock.ItemText}\" на {(newTypeValue == 0 ? "Этажный" : "Технический")}",
+                    $"изменения типа БДУ \"{targetBlock.ItemText}\" на {(newTypeValue == ПеречислениеТипБДУ.Этажный ? "Этажный" : "Технический")}",
                     undoAction,
                     redoAction,
                     targetBlock.IconImage
