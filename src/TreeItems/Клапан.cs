@@ -70,9 +70,9 @@ namespace Constructor.TreeItems
             // The damper may sit directly under the block or one level deeper, so both the parent
             // and the grandparent are checked.
             var блокБДУ = Parent_item as БлокДымоудаления ?? Parent_item?.Parent_item as БлокДымоудаления;
-            // Relays of a Технический block get tactic ПуркДо. Relays of any other block, or with
-            // no block found, get По.
-            bool reported = блокБДУ != null && блокБДУ.Тип == ПеречислениеТипБДУ.Технический;
+            // The open and close keys of a Технический block get tactic ГлКлапан. Those of any other
+            // block, or with no block found, get Клапан.
+            bool isTechnicalBlock = блокБДУ != null && блокБДУ.Тип == ПеречислениеТипБДУ.Технический;
 
             // Shows and binds a slot when isAllowed is true, otherwise hides and unbinds it.
             // isLoop picks the block's loop list over its key list.
@@ -145,8 +145,8 @@ namespace Constructor.TreeItems
 
                     // A released device is switched to Отключен before unbinding, so it no longer
                     // keeps its loop or relay role.
-                    if (valcont.Tag is Шлейф fs) fs.Тип = ПеречислениеТипШлейфа.Отключен;
-                    else if (valcont.Tag is Ключ gr) gr.Тип = ПеречислениеТипКлюча.Отключен;
+                    if (valcont.Tag is Шлейф loop) loop.Тип = ПеречислениеТипШлейфа.Отключен;
+                    else if (valcont.Tag is Ключ key) key.Тип = ПеречислениеТипКлюча.Отключен;
 
                     ChangeAccessorData(valcont, null);
                 }
@@ -203,14 +203,14 @@ namespace Constructor.TreeItems
             AddRemove(КлючРеле22Нагр, isHtrActive, false);
 
             // Синхронизация типов
-            if (ШСОткр.Tag is Шлейф ма) { ма.Тип = ПеречислениеТипШлейфа.Технологический; ма.Тшст = ПеречислениеТактикиШСТ.КонтрольПоложения; ма.КонтрольПоложенияШСТ = ПеречислениеКонтрольПоложенияШСТ.Открытия; }
+            if (ШСОткр.Tag is Шлейф openMonitor) { openMonitor.Тип = ПеречислениеТипШлейфа.Технологический; openMonitor.Тшст = ПеречислениеТактикиШСТ.КонтрольПоложения; openMonitor.КонтрольПоложенияШСТ = ПеречислениеКонтрольПоложенияШСТ.Открытия; }
             // Runs after binding so freshly bound devices also get the role that matches their
             // slot.
-            if (ШСЗакр.Tag is Шлейф mz) { mz.Тип = ПеречислениеТипШлейфа.Технологический; mz.Тшст = ПеречислениеТактикиШСТ.КонтрольПоложения; mz.КонтрольПоложенияШСТ = ПеречислениеКонтрольПоложенияШСТ.Закрытия; }
-            if (КлючРелеОткр.Tag is Ключ am) { am.Тип = ПеречислениеТипКлюча.КлючДымоудаления; am.Тду = reported ? ПеречислениеТактикиКлючДУ.ГлКлапан : ПеречислениеТактикиКлючДУ.Клапан; }
-            if (КлючРелеЗакр.Tag is Ключ az) { az.Тип = ПеречислениеТипКлюча.КлючДымоудаления; az.Тду = reported ? ПеречислениеТактикиКлючДУ.ГлКлапан : ПеречислениеТактикиКлючДУ.Клапан; }
-            if (КлючРеле22Вент.Tag is Ключ jv) { jv.Тип = ПеречислениеТипКлюча.КлючДымоудаления; jv.Тду = ПеречислениеТактикиКлючДУ.Вент; }
-            if (КлючРеле22Нагр.Tag is Ключ jn) { jn.Тип = ПеречислениеТипКлюча.КлючДымоудаления; jn.Тду = ПеречислениеТактикиКлючДУ.Нагрев; }
+            if (ШСЗакр.Tag is Шлейф closeMonitor) { closeMonitor.Тип = ПеречислениеТипШлейфа.Технологический; closeMonitor.Тшст = ПеречислениеТактикиШСТ.КонтрольПоложения; closeMonitor.КонтрольПоложенияШСТ = ПеречислениеКонтрольПоложенияШСТ.Закрытия; }
+            if (КлючРелеОткр.Tag is Ключ openKey) { openKey.Тип = ПеречислениеТипКлюча.КлючДымоудаления; openKey.Тду = isTechnicalBlock ? ПеречислениеТактикиКлючДУ.ГлКлапан : ПеречислениеТактикиКлючДУ.Клапан; }
+            if (КлючРелеЗакр.Tag is Ключ closeKey) { closeKey.Тип = ПеречислениеТипКлюча.КлючДымоудаления; closeKey.Тду = isTechnicalBlock ? ПеречислениеТактикиКлючДУ.ГлКлапан : ПеречислениеТактикиКлючДУ.Клапан; }
+            if (КлючРеле22Вент.Tag is Ключ ventKey) { ventKey.Тип = ПеречислениеТипКлюча.КлючДымоудаления; ventKey.Тду = ПеречислениеТактикиКлючДУ.Вент; }
+            if (КлючРеле22Нагр.Tag is Ключ heaterKey) { heaterKey.Тип = ПеречислениеТипКлюча.КлючДымоудаления; heaterKey.Тду = ПеречислениеТактикиКлючДУ.Нагрев; }
         }
 
         public bool IsEquipped
