@@ -297,7 +297,7 @@ namespace Constructor.TreeItems
             ExecuteBlockDeleteWorkflow(() => RemoveSelf(), Items.OfType<БлокДымоудаления>().Select(b => new БлокДымоудаления.BduFullSnapshot(b)).ToArray());
         }
 
-        private void АдреснаяЛиния_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        private void ПриборПриемноКонтрольный_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             // Only a right-click on this node selects it. A menu opening on a child node bubbles
             // up here with a different source.

@@ -304,11 +304,11 @@ namespace Constructor.TreeItems
 
 			ContextMenu = new ContextMenu();
 
-			MenuItem mi4 = new MenuItem();
-			mi4.Icon = Application.Current.Resources["m_imgDistribute_16x16"];
-			mi4.Header = Application.Current.Resources["m_имяРаспространить"];
-			mi4.Click += Mi_ClickРаспространить;
-			ContextMenu.Items.Add(mi4);
+			MenuItem mi = new MenuItem();
+			mi.Icon = Application.Current.Resources["m_imgDistribute_16x16"];
+			mi.Header = Application.Current.Resources["m_имяРаспространить"];
+			mi.Click += Mi_ClickРаспространить;
+			ContextMenu.Items.Add(mi);
 
 		
 		}
