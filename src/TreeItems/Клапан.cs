@@ -239,7 +239,7 @@ namespace Constructor.TreeItems
         /// Rebinds a slot to intag, or removes the slot from the tree when intag is null. The
         /// previous device is freed first so it becomes available to auto-binding again.
         /// </summary>
-        public new void ChangeAccessorData(BaseValveContextClass valcont, BaseDevContextClass intag)
+        public void ChangeAccessorData(BaseValveContextClass valcont, BaseDevContextClass intag)
         {
             if (valcont != null && valcont.Tag != null)
             {
@@ -329,7 +329,7 @@ namespace Constructor.TreeItems
         /// The binary read order must mirror Save. That order is: name (16), six slot references,
         /// ID (10 bits), type, tactic, then run time and delay (9 bits each).
         /// </summary>
-        public new void Load(bool binSerialize)
+        public void Load(bool binSerialize)
         {
             if (binSerialize)
             {
@@ -418,7 +418,7 @@ namespace Constructor.TreeItems
             }
         }
 
-        public new void Save()
+        public void Save()
         {
             SaveCfg.OpenRootObject(this);
             {

@@ -23,7 +23,7 @@ namespace Constructor.TreeItems
         public int inum;
 
         #region Реле
-        public readonly static new DependencyProperty ТипProperty = DependencyProperty.Register("Тип", typeof(ПеречислениеТипРеле), typeof(Реле));
+        public readonly static DependencyProperty ТипProperty = DependencyProperty.Register("Тип", typeof(ПеречислениеТипРеле), typeof(Реле));
 
         public int _inum
         {

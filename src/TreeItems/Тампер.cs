@@ -34,7 +34,7 @@ namespace Constructor.TreeItems
             return true;
         }
 
-        public new void Load(bool binSerialize)
+        public void Load(bool binSerialize)
         {
             // Children are cleared before loading so a reload does not duplicate them.
             Items.Clear();
@@ -48,7 +48,7 @@ namespace Constructor.TreeItems
             LoadCfg.ParseFile(Deserialize);
         }
 
-        public new void Save()
+        public void Save()
         {
             SaveCfg.OpenRootObject(this);
             {
