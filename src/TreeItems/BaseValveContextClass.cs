@@ -15,11 +15,11 @@ namespace Constructor.TreeItems
         public string BaseName { get => this._basename; set { this._basename = value; } }
         private AddFromValveFilters _vfilter;
         public AddFromValveFilters VFilter => _vfilter;
-        public BaseValveContextClass(string _baseName, AddFromValveFilters vfilter) : base()
+        public BaseValveContextClass(string baseNameKey, AddFromValveFilters vfilter) : base()
         {
             _vfilter = vfilter;
             contextType = SerializeContextType.Клапан;
-            BaseName = Application.Current.Resources[_baseName] as string;
+            BaseName = Application.Current.Resources[baseNameKey] as string;
 
             this.ContextMenuOpening += BaseValveContextClass_ContextMenuOpening;
         }

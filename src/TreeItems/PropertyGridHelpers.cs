@@ -9,17 +9,17 @@ namespace Constructor.TreeItems
 		/// Changes the Browsable state of the attribute instance returned by TypeDescriptor,
 		/// through its private field.
 		/// </summary>
-		public static void SetBrowsableAttributeValue(object _this, string propertyName, object value)
+		public static void SetBrowsableAttributeValue(object component, string propertyName, object value)
         {
-            BrowsableAttribute browsableAttribute = (BrowsableAttribute)TypeDescriptor.GetProperties(_this)[propertyName].Attributes[typeof(BrowsableAttribute)];
+            BrowsableAttribute browsableAttribute = (BrowsableAttribute)TypeDescriptor.GetProperties(component)[propertyName].Attributes[typeof(BrowsableAttribute)];
             // If the private field name does not exist, the null-conditional call makes this
             // silently do nothing.
             browsableAttribute.GetType().GetField("browsable", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(browsableAttribute, value);
         }
 
-        public static void SetReadOnlyAttributeValue(object _this, string propertyName, object value)
+        public static void SetReadOnlyAttributeValue(object component, string propertyName, object value)
         {
-            ReadOnlyAttribute readOnlyAttribute = (ReadOnlyAttribute)TypeDescriptor.GetProperties(_this)[propertyName].Attributes[typeof(ReadOnlyAttribute)];
+            ReadOnlyAttribute readOnlyAttribute = (ReadOnlyAttribute)TypeDescriptor.GetProperties(component)[propertyName].Attributes[typeof(ReadOnlyAttribute)];
             // Same approach for ReadOnly, using the private field "isReadOnly".
             readOnlyAttribute.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(readOnlyAttribute, value);
         }
