@@ -23,7 +23,7 @@ namespace Constructor.TreeItems
         private Тампер tamper;
 
         private ПеречислениеТипБДУ _тип;
-        private ПеречислениеТипБДУ oldtype;
+        private ПеречислениеТипБДУ appliedType;
 
         public БлокДымоудаления()
         {
@@ -69,7 +69,7 @@ namespace Constructor.TreeItems
                 Action undoAction = () =>
                 {
                     targetBlock._тип = oldTypeValue;
-                    targetBlock.oldtype = oldTypeValue;
+                    targetBlock.appliedType = oldTypeValue;
                     if (targetBlock.valves.Items.Count > 2 && targetBlock.valves.Items[2] is Клапан valve)
                         valve.Visibility = oldTypeValue == ПеречислениеТипБДУ.Этажный ? Visibility.Collapsed : Visibility.Visible;
                     targetBlock.valves.icount = (oldTypeValue == ПеречислениеТипБДУ.Этажный) ? 2 : 3;
@@ -82,7 +82,7 @@ namespace Constructor.TreeItems
                 Action redoAction = () =>
                 {
                     targetBlock._тип = newTypeValue;
-                    targetBlock.oldtype = newTypeValue;
+                    targetBlock.appliedType = newTypeValue;
                     if (targetBlock.valves.Items.Count > 2 && targetBlock.valves.Items[2] is Клапан valve)
                         valve.Visibility = newTypeValue == ПеречислениеТипБДУ.Этажный ? Visibility.Collapsed : Visibility.Visible;
                     targetBlock.valves.icount = (newTypeValue == ПеречислениеТипБДУ.Этажный) ? 2 : 3;
@@ -108,7 +108,7 @@ namespace Constructor.TreeItems
         private void ChangeBlockType(ПеречислениеТипБДУ type)
         {
             _тип = type;
-            oldtype = type;
+            appliedType = type;
             if (valves.Items.Count > 2 && valves.Items[2] is Клапан visValve)
                 visValve.Visibility = type == ПеречислениеТипБДУ.Этажный ? Visibility.Collapsed : Visibility.Visible;
 
