@@ -1,5 +1,4 @@
 using Constructor.UI;
-using System.Windows.Media;
 
 namespace Constructor.TreeItems
 {
