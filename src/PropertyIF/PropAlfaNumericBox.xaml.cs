@@ -64,7 +64,7 @@ namespace Constructor.PropertyIF
             // entry is recorded.
             if (context == null) return;
 
-            // Пытаемся получить понятное название из контекста (например, "Код зоны" для DelimiterPartiness)
+            // Пытаемся получить понятное название из контекста (например, "Код зоны" для ЗонаКонтроля)
             dynamic dc = context;
             string propDescription = "параметра";
             ImageSource icon = null;

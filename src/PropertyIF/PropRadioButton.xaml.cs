@@ -140,7 +140,7 @@ namespace Constructor.PropertyIF
             // recorded.
             if (newValueEnum == null || oldValueEnum == null || oldValueEnum.Equals(newValueEnum)) return;
 
-            // Пытаемся получить понятное название из контекста (например, "Положение" или "Исполнение" или "Код" для DelimiterImpas)
+            // Пытаемся получить понятное название из контекста (например, "Положение" или "Исполнение" или "Код" для АдресныйИзвещатель)
             dynamic dc = context; 
             string propDescription = "параметра";
             ImageSource icon = null;
