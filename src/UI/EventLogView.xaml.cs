@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Xml.Serialization;
-using UIHelper = Constructor.UI.UIHelpers;
 
 namespace Constructor.UI
 {
@@ -40,7 +39,7 @@ namespace Constructor.UI
             if (fileData.Length < 64020) return list;
 
             // Проверяем сигнатуру заголовка (0x52435545)
-            uint footer = BitConverter.ToUInt32(fileData, 64000);
+            uint footer = BitConverter.ToUInt32(fileData, EVT_HDR_BASE);
             if (footer != 0x52435545) return list;
 
             // Читаем текущий индекс событий (пишется блоком по 32 байта)
@@ -162,7 +161,7 @@ namespace Constructor.UI
                         {
                             mainWindow.ThreadSafe(new System.Windows.Forms.MethodInvoker(delegate
                             {
-                                UIHelper.ReportStatus((string)Application.Current.Resources["m_имяРегистраторВыгружен"], -1, -1);
+                                UIHelpers.ReportStatus((string)Application.Current.Resources["m_имяРегистраторВыгружен"], -1, -1);
                             }));
                         }
                     }
@@ -174,13 +173,12 @@ namespace Constructor.UI
                 {
                     mainWindow.ThreadSafe(new System.Windows.Forms.MethodInvoker(delegate
                     {
-                        UIHelper.ReportStatus((string)Application.Current.Resources["m_имяНеУдалосьВыгрузитьРегистратор"], -1, -1);
+                        UIHelpers.ReportStatus((string)Application.Current.Resources["m_имяНеУдалосьВыгрузитьРегистратор"], -1, -1);
                     }));
                     return;
                 }
 
-                var eventsList = ParseBinaryDump(msgdata);
-                dgEvents.ItemsSource = eventsList;
+                dgEvents.ItemsSource = ParseBinaryDump(msgdata);
             }
             finally
             {
@@ -201,8 +199,7 @@ namespace Constructor.UI
             if (dialog.ShowDialog() == true)
             {
                 byte[] bytes = File.ReadAllBytes(dialog.FileName);
-                var eventsList = ParseBinaryDump(bytes);
-                dgEvents.ItemsSource = eventsList;
+                dgEvents.ItemsSource = ParseBinaryDump(bytes);
             }
         }
 
