@@ -11,18 +11,18 @@ namespace Constructor.UI
     {
         public static string GenerateDeviceTreeNodeName(object classdata)
         {
-            BaseDevClass badDVC = classdata as BaseDevClass;
+            BaseDevClass device = classdata as BaseDevClass;
             // Non-devices and devices with negative addresses get "name (description)" without an
             // address.
-            if (badDVC==null || badDVC.DeviceAddress < 0)
+            if (device==null || device.DeviceAddress < 0)
                 return FieldNameHelper.GetLocalizedClassDisplayName(classdata) + " (" + FieldNameHelper.GetLocalizedClassDescription(classdata) + ")";
 
             string s = "";
             // A ПриборПриемноКонтрольный shows no address, only its Наименование.
-            if (badDVC is ПриборПриемноКонтрольный)
-                s += FieldNameHelper.GetLocalizedClassDisplayName(badDVC) + " (" + badDVC.Наименование;
+            if (device is ПриборПриемноКонтрольный)
+                s += FieldNameHelper.GetLocalizedClassDisplayName(device) + " (" + device.Наименование;
             else
-                s += FieldNameHelper.GetLocalizedClassDisplayName(badDVC) + "(" + Application.Current.Resources["m_имяАдр"] + badDVC.DeviceAddress.ToString() + ") (" + badDVC.Наименование;
+                s += FieldNameHelper.GetLocalizedClassDisplayName(device) + "(" + Application.Current.Resources["m_имяАдр"] + device.DeviceAddress.ToString() + ") (" + device.Наименование;
 
             s += ")";
 
@@ -64,15 +64,13 @@ namespace Constructor.UI
         public static ValueDescription ValueAndDescription(object t)
         {
             // A null t throws in Description(), since ToString is called on it.
-            ValueDescription valueDescription = new ValueDescription()
+            return new ValueDescription()
             {
                 Value = t,
                 Description = t.Description(),
                 Category = t.Category(),
                 DisplayName = t.DisplayName()
             };
-
-            return valueDescription;
         }
 
         /// <summary>
@@ -84,15 +82,13 @@ namespace Constructor.UI
         {
             // Resolves through the Enum extensions in EnumHelper, which take priority over the
             // object ones.
-            ValueDescription valueDescription = new ValueDescription()
+            return new ValueDescription()
             {
                 Value = t,
                 Description = t.Description(),
                 Category = t.Category(),
                 DisplayName = t.DisplayName()
             };
-
-            return valueDescription;
         }
     }
 }
