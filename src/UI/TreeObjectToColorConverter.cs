@@ -16,10 +16,10 @@ namespace Constructor.UI
             if (values == null || values.Length < 4)
                 return Brushes.Black;
 
-            var shлейф = values[0];
+            var item = values[0];
             bool isSelected = values[1] is bool && (bool)values[1];
             bool isHovered = values[2] is bool && (bool)values[2];
-            bool isTruly = values[3] is bool && (bool)values[3];
+            bool isEnabled = values[3] is bool && (bool)values[3];
 
             // Selection beats every other state, so a selected disabled item is still drawn white.
             if (isSelected)
@@ -27,28 +27,28 @@ namespace Constructor.UI
 
             // An item with the enabled flag false or missing turns light gray before its own type
             // is looked at.
-            if (!isTruly)
+            if (!isEnabled)
             {
                 return Brushes.LightGray;
             }
 
             // A valve has only two looks: gray when disabled, otherwise the fire brush whatever
             // its mode.
-            if (shлейф is TreeItems.Клапан)
+            if (item is TreeItems.Клапан)
             {
-                var klapan = shлейф as TreeItems.Клапан;
+                var klapan = item as TreeItems.Клапан;
                 if (klapan.Тип == TreeItems.ПеречислениеТипКлапана.Отключен)
                     return Brushes.Gray;
                 else
                     return App.Current.FindResource("m_FireBrush") as Brush;
             }
-            else if (shлейф is TreeItems.Ключ)
+            else if (item is TreeItems.Ключ)
             {
-                var klapan = shлейф as TreeItems.Ключ;
+                var key = item as TreeItems.Ключ;
                 // Each device branch below follows the same rule. Disabled is gray, technical uses
                 // the technical brush, security (where the enum has it) uses the alarm brush, and
                 // every other value, including any added later, falls to the fire brush.
-                switch (klapan.Тип)
+                switch (key.Тип)
                 {
                     case TreeItems.ПеречислениеТипКлюча.Отключен:
                         return Brushes.Gray;
@@ -62,10 +62,10 @@ namespace Constructor.UI
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
             }
-            else if (shлейф is TreeItems.Реле)
+            else if (item is TreeItems.Реле)
             {
-                var klapan = shлейф as TreeItems.Реле;
-                switch (klapan.Тип)
+                var relay = item as TreeItems.Реле;
+                switch (relay.Тип)
                 {
                     case TreeItems.ПеречислениеТипРеле.Отключен:
                         return Brushes.Gray;
@@ -77,10 +77,10 @@ namespace Constructor.UI
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
             }
-            else if (shлейф is TreeItems.Шлейф)
+            else if (item is TreeItems.Шлейф)
             {
-                var klapan = shлейф as TreeItems.Шлейф;
-                switch (klapan.Тип)
+                var loop = item as TreeItems.Шлейф;
+                switch (loop.Тип)
                 {
                     case TreeItems.ПеречислениеТипШлейфа.Отключен:
                         return Brushes.Gray;
@@ -92,10 +92,10 @@ namespace Constructor.UI
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
             }
-            else if (shлейф is TreeItems.АдресныйИзвещатель)
+            else if (item is TreeItems.АдресныйИзвещатель)
             {
-                var klapan = shлейф as TreeItems.АдресныйИзвещатель;
-                switch (klapan.Тип)
+                var detector = item as TreeItems.АдресныйИзвещатель;
+                switch (detector.Тип)
                 {
                     case TreeItems.ПеречислениеТипАИ.Отключен:
                         return Brushes.Gray;
@@ -105,10 +105,10 @@ namespace Constructor.UI
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
             }
-            else if (shлейф is TreeItems.Питание)
+            else if (item is TreeItems.Питание)
             {
-                var klapan = shлейф as TreeItems.Питание;
-                switch (klapan.Тип)
+                var power = item as TreeItems.Питание;
+                switch (power.Тип)
                 {
                     case TreeItems.ПеречислениеТипПитание.Отключен:
                         return Brushes.Gray;
@@ -117,10 +117,10 @@ namespace Constructor.UI
                     default:
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
-            }else if (shлейф is TreeItems.Выход12В)
+            }else if (item is TreeItems.Выход12В)
             {
-                var klapan = shлейф as TreeItems.Выход12В;
-                switch (klapan.Тип)
+                var output12V = item as TreeItems.Выход12В;
+                switch (output12V.Тип)
                 {
                     case TreeItems.ПеречислениеТипВыход12В.Отключен:
                         return Brushes.Gray;
@@ -130,10 +130,10 @@ namespace Constructor.UI
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
             }
-            else if (shлейф is TreeItems.Вход220В)
+            else if (item is TreeItems.Вход220В)
             {
-                var klapan = shлейф as TreeItems.Вход220В;
-                switch (klapan.Тип)
+                var input220V = item as TreeItems.Вход220В;
+                switch (input220V.Тип)
                 {
                     case TreeItems.ПеречислениеТипВход220В.Отключен:
                         return Brushes.Gray;
@@ -143,10 +143,10 @@ namespace Constructor.UI
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
             }
-            else if (shлейф is TreeItems.ВходАКБ)
+            else if (item is TreeItems.ВходАКБ)
             {
-                var klapan = shлейф as TreeItems.ВходАКБ;
-                switch (klapan.Тип)
+                var battery = item as TreeItems.ВходАКБ;
+                switch (battery.Тип)
                 {
                     case TreeItems.ПеречислениеТипВходАКБ.Отключен:
                         return Brushes.Gray;
@@ -156,10 +156,10 @@ namespace Constructor.UI
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
             }
-            else if (shлейф is TreeItems.ВТС)
+            else if (item is TreeItems.ВТС)
             {
-                var klapan = shлейф as TreeItems.ВТС;
-                switch (klapan.Тип)
+                var vts = item as TreeItems.ВТС;
+                switch (vts.Тип)
                 {
                     case TreeItems.ПеречислениеТипВТС.Отключен:
                         return Brushes.Gray;
@@ -171,10 +171,10 @@ namespace Constructor.UI
                         return App.Current.FindResource("m_FireBrush") as Brush;
                 }
             }
-            else if (shлейф is TreeItems.Тампер)
+            else if (item is TreeItems.Тампер)
             {
-                var klapan = shлейф as TreeItems.Тампер;
-                switch (klapan.Тип)
+                var tamper = item as TreeItems.Тампер;
+                switch (tamper.Тип)
                 {
                     case TreeItems.ПеречислениеТипТампера.Отключен:
                         return Brushes.Gray;
