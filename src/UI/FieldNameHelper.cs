@@ -122,12 +122,12 @@ namespace Constructor.UI
         public static string PrepareTreeHierarchyName(BaseDevContextClass item, Enum тип = null, int inum = -1)
         {
             string sDevName = "";
-            string s1 = "";
-            string s2 = "";
+            string panelName = "";
+            string outerPanelName = "";
 
-            // Walks up to the root. The nearest ПриборПриемноКонтрольный fills s1 and any further
-            // one overwrites s2, while sDevName keeps the outermost BaseDevClass, since each match
-            // overwrites it.
+            // Walks up to the root. The nearest ПриборПриемноКонтрольный fills panelName and any
+            // further one overwrites outerPanelName, while sDevName keeps the outermost BaseDevClass,
+            // since each match overwrites it.
             BaseTreeViewItemClass parent = item.Parent_item;
             while (parent != null)
             {
@@ -135,10 +135,10 @@ namespace Constructor.UI
                 // sDevName even if it derives from BaseDevClass.
                 if (parent is ПриборПриемноКонтрольный)
                 {
-                    if (s1 == "")
-                        s1 = GenerateParentDeviceLocalizedName(parent as ПриборПриемноКонтрольный);
+                    if (panelName == "")
+                        panelName = GenerateParentDeviceLocalizedName(parent as ПриборПриемноКонтрольный);
                     else
-                        s2 = GenerateParentDeviceLocalizedName(parent as ПриборПриемноКонтрольный);
+                        outerPanelName = GenerateParentDeviceLocalizedName(parent as ПриборПриемноКонтрольный);
                 }
                 else
                 if (parent is BaseDevClass)
@@ -152,12 +152,12 @@ namespace Constructor.UI
 
             string sDevNameDisplay = GetLocalizedClassDisplayName(item);
             string s;
-            // A device ancestor replaces the nearest ПриборПриемноКонтрольный. s2 and the names
-            // are joined with no separator.
+            // A device ancestor replaces the nearest ПриборПриемноКонтрольный. outerPanelName and the
+            // names are joined with no separator.
             if (sDevName != "")
-                s = s2 + sDevName + "." + sDevNameDisplay;
+                s = outerPanelName + sDevName + "." + sDevNameDisplay;
             else
-                s = s2 + s1 + "." + sDevNameDisplay;
+                s = outerPanelName + panelName + "." + sDevNameDisplay;
 
             // inum is zero-based, so 0 is shown as 1 and appended with no separator. Negative
             // values omit the number.
@@ -179,15 +179,15 @@ namespace Constructor.UI
         public static string GenerateParentDeviceLocalizedName(BaseTreeViewItemClass item)
         {
             // Climbs from item itself to the first BaseDevClass, so item may be a non-device node.
-            BaseTreeViewItemClass item2 = item;
+            BaseTreeViewItemClass node = item;
             try
             {
                 BaseDevClass d = null;
-                while (item2 != null && d == null)
+                while (node != null && d == null)
                 {
-                    d = item2 as BaseDevClass;
+                    d = node as BaseDevClass;
 
-                    item2 = item2.Parent_item;
+                    node = node.Parent_item;
                 }
 
                 if (d == null)
