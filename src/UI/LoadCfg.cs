@@ -239,9 +239,8 @@ namespace Constructor.UI
 		/// </summary>
 		static private void CheckStack(Object val, String name, String number)
 		{
-			var valBse = val as BaseTreeViewItemClass;
 			if (rootsstack.Count > 0)
-				(rootsstack.Peek() as BaseTreeViewItemClass).Items.Add(valBse);
+				(rootsstack.Peek() as BaseTreeViewItemClass).Items.Add(val as BaseTreeViewItemClass);
 			rootsstack.Push(val);
 			rootsIDHelper.Add(val);
 
@@ -256,8 +255,7 @@ namespace Constructor.UI
 		/// </summary>
 		static private void CheckDeskStack(SerializeContextType type, String name, String number)
 		{
-			int val = (int)ParseElement(number);
-			SerializeContextTypeHelper valctx = new SerializeContextTypeHelper(type, val);
+			SerializeContextTypeHelper valctx = new SerializeContextTypeHelper(type, (int)ParseElement(number));
 			rootsstack.Push(valctx);
 			rootsIDHelper.Add(valctx);
 
@@ -746,13 +744,13 @@ namespace Constructor.UI
 		{
 			// The buffer doubles whenever a line fills it, so a line of any length is read whole
 			// and the terminator write below stays inside the buffer.
-			Byte[] str = new Byte[512];
+			Byte[] buffer = new Byte[512];
 			int i = 0;
 			int len = 0;
 			for (; ; i++)
 			{
-				if (len == str.Length - 1)
-					Array.Resize(ref str, str.Length * 2);
+				if (len == buffer.Length - 1)
+					Array.Resize(ref buffer, buffer.Length * 2);
 				if (reader.BaseStream.Position >= reader.BaseStream.Length)
 				{
 					break;
@@ -772,14 +770,14 @@ namespace Constructor.UI
 					continue;
 				}
 				else
-					str[len++] = charecter;
+					buffer[len++] = charecter;
 
 			}
-			str[len] = (byte)'\0';
+			buffer[len] = (byte)'\0';
 			// Lines are stored in the Windows-1251 code page and converted byte by byte; the
 			// trailing junk in the buffer is cut off by Remove(len).
-			var str2 = Encoding.Convert(Encoding.GetEncoding("windows-1251"), Encoding.UTF8, str);
-			return Encoding.UTF8.GetString(str2).Remove(len);
+			var utf8Bytes = Encoding.Convert(Encoding.GetEncoding("windows-1251"), Encoding.UTF8, buffer);
+			return Encoding.UTF8.GetString(utf8Bytes).Remove(len);
 		}
 
 		static SerializeContextType GetSerializeContentType(string name)
@@ -819,8 +817,7 @@ namespace Constructor.UI
 				{
 					// Every binary record except a node close carries a 16-bit signed value.
 					// Values above 32767 cannot be stored.
-					var v = reader.ReadInt16();
-					Value = v.ToString();
+					Value = reader.ReadInt16().ToString();
 					LineNum = (int)reader.BaseStream.Position;
 				}
 				else
