@@ -47,9 +47,7 @@ namespace Constructor.UI
             else
             {
                 binSerialize = false;
-                FileMode mode;
-                mode = FileMode.OpenOrCreate;
-                stream = File.Open(FileName, mode);
+                stream = File.Open(FileName, FileMode.OpenOrCreate);
             }
             
             writer = new BinaryWriter(stream, Encoding.ASCII);
@@ -169,8 +167,8 @@ namespace Constructor.UI
         /// </summary>
         public static void OpenRootObject(SerializeContextType sct, byte counts)
         {
-            SerializeContextTypeHelper tmpHelper = new SerializeContextTypeHelper(sct, rootsIDHelper.Count);
-            rootsIDHelper.Add(tmpHelper);
+            SerializeContextTypeHelper contextHelper = new SerializeContextTypeHelper(sct, rootsIDHelper.Count);
+            rootsIDHelper.Add(contextHelper);
 
             if (binSerialize == true)
             {
@@ -179,7 +177,7 @@ namespace Constructor.UI
                 SaveParentRoot();
 
                 writer.Write((byte)sct);
-                writer.Write((ushort)rootsIDHelper.IndexOf(tmpHelper));
+                writer.Write((ushort)rootsIDHelper.IndexOf(contextHelper));
                 writer.Write(counts);
 
                 // Null means there are no packed fields to write, so SaveParentRoot skips this
@@ -189,7 +187,7 @@ namespace Constructor.UI
             else
             {
                 string rootName = FieldNameHelper.GetEnumName(sct);
-                WriteLine(string.Format("[{0}] = 0x{1}", rootName, rootsIDHelper.IndexOf(tmpHelper).ToString("X")));
+                WriteLine(string.Format("[{0}] = 0x{1}", rootName, rootsIDHelper.IndexOf(contextHelper).ToString("X")));
                 rootsstack.Push(rootName);
             }
         }
