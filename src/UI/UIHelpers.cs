@@ -102,7 +102,7 @@ namespace Constructor.UI
 
             // The last item is taken before any block is added, so it refers to the block that was
             // last before this call, or null when the device had no children.
-            var lastPPK = ппк.Items.Cast<object>().LastOrDefault() as BaseTreeViewItemClass;
+            var lastChild = ппк.Items.Cast<object>().LastOrDefault() as BaseTreeViewItemClass;
             BaseAddFormsClass values;
             // Values come either from the AddBlocks dialog or from a CreateConfig form. Any other
             // type of taglist leads to a NullReferenceException here.
@@ -184,13 +184,13 @@ namespace Constructor.UI
                         }, ппк?.IconImage);
                 }
             }
-            if (lastPPK != null)
+            if (lastChild != null)
             {
                 // Toggling IsExpanded twice leaves the previous last block in its original
                 // expanded state, but makes the tree re-read its Items so the newly appended
                 // blocks show under it. Removing one toggle would flip the visible state.
-                lastPPK.IsExpanded = !lastPPK.IsExpanded; // чтобы обновить items
-                lastPPK.IsExpanded = !lastPPK.IsExpanded; // чтобы обновить items
+                lastChild.IsExpanded = !lastChild.IsExpanded; // чтобы обновить items
+                lastChild.IsExpanded = !lastChild.IsExpanded; // чтобы обновить items
             }
         }
         /// <summary>
@@ -264,8 +264,7 @@ namespace Constructor.UI
             // "ПолеКомментария". It returns null at the root of the visual tree.
             do
             {
-                var parentObject = VisualTreeHelper.GetParent(child);
-                child = parentObject;
+                child = VisualTreeHelper.GetParent(child);
                 if (child == null) return null;
                 if (child is StackPanel)
                 {
@@ -550,10 +549,9 @@ namespace Constructor.UI
             {
                 // Recursion descends only through items that are themselves T. A branch whose item
                 // is not T is skipped along with all its descendants.
-                var item = ic as TreeViewItem;
-                for (var k = 0; k < item.Items.Count; k++) // if наняли ребёнка
+                for (var k = 0; k < ic.Items.Count; k++) // if наняли ребёнка
                 {
-                    if (item.Items[k] is T child)
+                    if (ic.Items[k] is T child)
                     {
                         lst.Add(child);
                         lst.AddRange(EnumTvObjects<T>(child as TreeViewItem));
