@@ -351,7 +351,7 @@ namespace Constructor.UI
                 int uSubType = (int)((reason >> 4) & 15);
                 int nUid = (int)((reason >> 8) & 1023);
 
-                string strDeskType = EventTranslator.GetEventDeskName((EventDeskType)uDeskType, (int)uSubType);
+                string strDeskType = EventTranslator.GetEventDeskName((EventDeskType)uDeskType, uSubType);
 
                 // An unknown descriptor type suppresses the whole context, including the number.
                 if (string.IsNullOrEmpty(strDeskType))
