@@ -116,9 +116,6 @@ namespace Constructor.UI
         /// <param name="тип">Тип ошибки</param>
         /// <param name="inum">Номер ошибки в списке для данного устройства</param>
         /// <returns></returns>
-        /// <remarks>
-        /// 2020-10-27 - пришлось доработать из-за разной локализации.
-        /// </remarks>
         public static string PrepareTreeHierarchyName(BaseDevContextClass item, Enum тип = null, int inum = -1)
         {
             string sDevName = "";
