@@ -26,14 +26,14 @@ namespace Constructor.UI
         public static void AddBlocks(ПриборПриемноКонтрольный ппк = null)
         {
             MainWindow mw = Application.Current.MainWindow as MainWindow;
-            AddBlocks taglist = new AddBlocks(mw.mainConfig, mw, ппк);
-            if (taglist.ShowDialog().Value)
+            AddBlocks dialog = new AddBlocks(mw.mainConfig, mw, ппк);
+            if (dialog.ShowDialog().Value)
             {
-                if (taglist.ппк != null)
+                if (dialog.ппк != null)
                 {
-                    taglist.ппк.IsExpanded = true;
+                    dialog.ппк.IsExpanded = true;
                     mw.mainConfig.Focus();
-                    AddBlocksToTree(taglist, taglist.ппк);
+                    AddBlocksToTree(dialog, dialog.ппк);
                 }
             }
         }
@@ -95,18 +95,18 @@ namespace Constructor.UI
 
             return "Пользователь Windows";
         }
-        public static void AddBlocksToTree(object taglist, ПриборПриемноКонтрольный ппк)
+        public static void AddBlocksToTree(object dialog, ПриборПриемноКонтрольный ппк)
         {
             var mainWnd = Application.Current.MainWindow as MainWindow;
-            var listBlocks = taglist as AddBlocks;
+            var listBlocks = dialog as AddBlocks;
 
             // The last item is taken before any block is added, so it refers to the block that was
             // last before this call, or null when the device had no children.
             var lastChild = ппк.Items.Cast<object>().LastOrDefault() as BaseTreeViewItemClass;
             BaseAddFormsClass values;
             // Values come either from the AddBlocks dialog or from a CreateConfig form. Any other
-            // type of taglist leads to a NullReferenceException here.
-            if (listBlocks == null) values = (taglist as CreateConfig).Values; 
+            // type of dialog leads to a NullReferenceException here.
+            if (listBlocks == null) values = (dialog as CreateConfig).Values; 
             else values = listBlocks.Values;
             var addedBlocks = new List<object>();
 
