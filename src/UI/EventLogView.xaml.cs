@@ -39,8 +39,8 @@ namespace Constructor.UI
             if (fileData.Length < 64020) return list;
 
             // Проверяем сигнатуру заголовка (0x52435545)
-            uint footer = BitConverter.ToUInt32(fileData, EVT_HDR_BASE);
-            if (footer != 0x52435545) return list;
+            uint signature = BitConverter.ToUInt32(fileData, EVT_HDR_BASE);
+            if (signature != 0x52435545) return list;
 
             // Читаем текущий индекс событий (пишется блоком по 32 байта)
             int evsCount = BitConverter.ToInt32(fileData, 64012);
