@@ -25,7 +25,7 @@ namespace Constructor.UI
         /// </summary>
         /// <param name="name">Значение которое необходимо преобразовать </param>
         /// <returns>полученная строка</returns>
-        public static string MakeEmptyName(this string name)
+        public static string MakeTitleCaseName(this string name)
         {
             // Title-casing follows the current culture, so the same name can render differently
             // per UI language. An underscore becomes a space first, so "FIRE_ALARM" gives "Fire
@@ -40,7 +40,7 @@ namespace Constructor.UI
         /// </summary>
         /// <param name="value">Значение перечисления</param>
         /// <returns>Возвращает строковое представление значения в соответствии с правилами именования</returns>
-        public static string MakeEmptyName(this Enum value)
+        public static string MakeTitleCaseName(this Enum value)
         {
             // get a TextInfo related to the CultureInfo
 
@@ -80,7 +80,7 @@ namespace Constructor.UI
                 }
             }
 
-            return value.ToString().MakeEmptyName();
+            return value.ToString().MakeTitleCaseName();
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace Constructor.UI
                     return str;
 
             }
-            return value.MakeEmptyName();
+            return value.MakeTitleCaseName();
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace Constructor.UI
             if (attributes.Any())
                 return (attributes.First() as DisplayAttribute).Name;
 
-            return value.MakeEmptyName();
+            return value.MakeTitleCaseName();
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace Constructor.UI
                 }
             }
 
-            return value.ToString().MakeEmptyName();
+            return value.ToString().MakeTitleCaseName();
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace Constructor.UI
                 }
             }
 
-            return value.ToString().MakeEmptyName();
+            return value.ToString().MakeTitleCaseName();
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace Constructor.UI
                 }
             }
 
-            return value.ToString().MakeEmptyName();
+            return value.ToString().MakeTitleCaseName();
         }
 
         /// <summary>
@@ -428,7 +428,7 @@ namespace Constructor.UI
                 }
             }
 
-            return name.MakeEmptyName();
+            return name.MakeTitleCaseName();
         }
 
         /// <summary>
@@ -489,7 +489,7 @@ namespace Constructor.UI
                     return str;
             }
 
-            return value.MakeEmptyName();
+            return value.MakeTitleCaseName();
         }
     }
 }
