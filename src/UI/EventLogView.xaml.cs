@@ -146,7 +146,7 @@ namespace Constructor.UI
                                 break;
                             }
 
-                            int newPercent = (int)(((double)recd / (double)totalBytes) * 100);
+                            int newPercent = (int)(((double)recd / totalBytes) * 100);
                             if (newPercent != pct)
                             {
                                 pct = newPercent;

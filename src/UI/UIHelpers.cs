@@ -1255,7 +1255,7 @@ namespace Constructor.UI
         /// <param name="element">Элемент, для которого нужно активировать вкладку</param>
         private static void ActivateDockTab(FrameworkElement element)
         {
-            var mainWindow = Application.Current.MainWindow as Window;
+            var mainWindow = Application.Current.MainWindow;
             if (mainWindow == null) return;
             
             // Ищем дом элемент в визуальном дереве
