@@ -328,7 +328,7 @@ namespace Constructor.Desk
             // Nothing is recorded when the group has no links.
             var savedAccessors = new List<object>(группаУправления.ParentAccessorsList);
             if (savedAccessors.Count == 0) return;
-            var chapterBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
+            var connectionBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
             RemoveFromAccessors();
             IsSelected = true;
 
@@ -337,7 +337,7 @@ namespace Constructor.Desk
                 undo: () =>
                 {
                     ConfigHistoryManager.ReplaceWith(группаУправления.ParentAccessorsList, savedAccessors);
-                    ConfigHistoryManager.RestoreConnections(chapterBackups);
+                    ConfigHistoryManager.RestoreConnections(connectionBackups);
                 },
                 redo: () => RemoveFromAccessors(),
                 icon: группаУправления.IconImage
@@ -366,7 +366,7 @@ namespace Constructor.Desk
             // Accessors and connections are backed up before RemoveSelf, because RemoveSelf
             // empties ParentAccessorsList.
             var savedAccessors = new List<object>(группаУправления.ParentAccessorsList);
-            var chapterBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
+            var connectionBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
             // RemoveSelf detaches the group from its identifiers. ClearContext then releases the
             // zones, directions and sections it points to and empties the panel, which is why the
             // internal panel was backed up first.
@@ -384,7 +384,7 @@ namespace Constructor.Desk
                     ConfigHistoryManager.ReplaceWith(группаУправления.ParentAccessorsList, savedAccessors);
                     ConfigHistoryManager.RestoreVisualPosition(visualBackup);
                     ConfigHistoryManager.RestoreInternalPanel(savedDependencies);
-                    ConfigHistoryManager.RestoreConnections(chapterBackups);
+                    ConfigHistoryManager.RestoreConnections(connectionBackups);
                     InvalidateCounters();
                     IsSelected = true;
                 },

@@ -376,7 +376,7 @@ namespace Constructor.Desk
             if (savedAccessors.Count == 0) return;
 
             // Connections are backed up while they still exist, before the unlink below.
-            var chapterBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
+            var connectionBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
 
             var targetDirection = this;
 
@@ -387,7 +387,7 @@ namespace Constructor.Desk
                 undo: () =>
                 {
                     ConfigHistoryManager.ReplaceWith(направление.ParentAccessorsList, savedAccessors);
-                    ConfigHistoryManager.RestoreConnections(chapterBackups);
+                    ConfigHistoryManager.RestoreConnections(connectionBackups);
                     IsSelected = true;
                 },
                 redo: () =>
@@ -411,7 +411,7 @@ namespace Constructor.Desk
             // entry is placed.
             if (visualBackup.parentPanel == null) return;
 
-            var chapterBackups = ConfigHistoryManager.BackupConnections(направление.ParentAccessorsList, this);
+            var connectionBackups = ConfigHistoryManager.BackupConnections(направление.ParentAccessorsList, this);
 
             var savedControlNodes = ConfigHistoryManager.BackupInternalPanel<DeskContext>(
                 spControlNodesContent.Children,
@@ -439,7 +439,7 @@ namespace Constructor.Desk
                 undo: () =>
                 {
                     ConfigHistoryManager.ReplaceWith(направление.ParentAccessorsList, savedAccessors);
-                    ConfigHistoryManager.RestoreConnections(chapterBackups);
+                    ConfigHistoryManager.RestoreConnections(connectionBackups);
 
                     // Undo restores parent links first, then the card's place on the desk, then
                     // the contents of both panels. Counters are recomputed last so the bindings

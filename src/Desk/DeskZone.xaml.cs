@@ -430,7 +430,7 @@ namespace Constructor.Desk
             if (savedAccessors.Count == 0) return;
 
             // Connection backups have to be taken while the links still exist.
-            var chapterBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
+            var connectionBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
 
             RemoveFromAccessors();
 
@@ -442,7 +442,7 @@ namespace Constructor.Desk
                 () =>
                 {
                     ConfigHistoryManager.ReplaceWith(зона.ParentAccessorsList, savedAccessors);
-                    ConfigHistoryManager.RestoreConnections(chapterBackups);
+                    ConfigHistoryManager.RestoreConnections(connectionBackups);
                     IsSelected = true;
                 },
                 () =>
@@ -463,7 +463,7 @@ namespace Constructor.Desk
 
             var savedAccessors = new List<object>(зона.ParentAccessorsList);
 
-            var chapterBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
+            var connectionBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
 
             var visualBackup = ConfigHistoryManager.BackupVisualPosition(targetZone);
             if (visualBackup.Item1 == null) return;
@@ -487,7 +487,7 @@ namespace Constructor.Desk
                     ConfigHistoryManager.ReplaceWith(targetZone.зона.ParentAccessorsList, savedAccessors);
                     ConfigHistoryManager.RestoreVisualPosition(visualBackup);
                     ConfigHistoryManager.RestoreInternalPanel(savedContexts);
-                    ConfigHistoryManager.RestoreConnections(chapterBackups);
+                    ConfigHistoryManager.RestoreConnections(connectionBackups);
                     IsSelected = true;
                 },
                 () =>
