@@ -327,13 +327,13 @@ namespace Constructor.Desk
         }
         private void Border_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var isVal = (bool)e.NewValue;
+            var isMouseOver = (bool)e.NewValue;
             // With both lists empty, hovering never shows the highlighted brush.
             if (!CanMaximized())
-                isVal = false;
+                isMouseOver = false;
 
             brMinimizingButton.Background =
-                isVal ? (Brush)Application.Current.Resources["BackgroundButtonGradientBrush"] : GetMinimizedBackgroundVal();
+                isMouseOver ? (Brush)Application.Current.Resources["BackgroundButtonGradientBrush"] : GetMinimizedBackgroundVal();
         }
         private void MenuItem_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {

@@ -184,8 +184,8 @@ namespace Constructor.Desk
 
         private void BrZoneFiled_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            bool val = (bool)e.NewValue;
-            brZoneFiled.StrokeDashArray = (val) ? dcDotted : dcNormal;
+            bool isMouseOver = (bool)e.NewValue;
+            brZoneFiled.StrokeDashArray = (isMouseOver) ? dcDotted : dcNormal;
         }
 
         /// <summary>
@@ -391,11 +391,11 @@ namespace Constructor.Desk
 
         private void Border_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            bool val = (bool)e.NewValue;
+            bool isMouseOver = (bool)e.NewValue;
             if (!CanMaximized())
-                val = false;
+                isMouseOver = false;
 
-            brMinimizingButton.Background = (val) ?
+            brMinimizingButton.Background = (isMouseOver) ?
                 (Brush)Application.Current.Resources["BackgroundButtonGradientBrush"] :
                 GetMinimizedBackgroundVal();
         }
