@@ -378,8 +378,6 @@ namespace Constructor.Desk
             // Connections are backed up while they still exist, before the unlink below.
             var connectionBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
 
-            var targetDirection = this;
-
             RemoveFromAccessors();
             IsSelected = true;
 
@@ -395,7 +393,7 @@ namespace Constructor.Desk
                     RemoveFromAccessors();
                     IsSelected = true;
                 },
-                icon: targetDirection.направление.IconImage);
+                icon: направление.IconImage);
         }
         public void InvalidateCounters()
         {
