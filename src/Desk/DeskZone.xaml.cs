@@ -466,7 +466,7 @@ namespace Constructor.Desk
             var connectionBackups = ConfigHistoryManager.BackupConnections(savedAccessors, this);
 
             var visualBackup = ConfigHistoryManager.BackupVisualPosition(targetZone);
-            if (visualBackup.Item1 == null) return;
+            if (visualBackup.parentPanel == null) return;
 
             var savedContexts = ConfigHistoryManager.BackupInternalPanel<DeskContext>(
                 spContent.Children,
