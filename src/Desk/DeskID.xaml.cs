@@ -164,10 +164,10 @@ namespace Constructor.Desk
             {
                 for (int j = 0; j < spDependenciesContent.Children.Count; j++)
                 {
-                    DeskIDContext devContext = spDependenciesContent.Children[j] as DeskIDContext;
-                    if (devContext != null)
+                    DeskIDContext groupContext = spDependenciesContent.Children[j] as DeskIDContext;
+                    if (groupContext != null)
                     {
-                        devContext.Save();
+                        groupContext.Save();
                     }
                 }
             }
@@ -372,7 +372,7 @@ namespace Constructor.Desk
         /// </summary>
         public void RemoveDependency(DeskControlGroup dcg)
         {
-            DeskIDContext deskDevContext = null;
+            DeskIDContext groupContext = null;
             for (int i = 0; i < spDependenciesContent.Children.Count; i++)
             {
                 DeskIDContext item = spDependenciesContent.Children[i] as DeskIDContext;
@@ -382,13 +382,13 @@ namespace Constructor.Desk
                 }
                 if (item.deskControlGroup == dcg)
                 {
-                    deskDevContext = item;
+                    groupContext = item;
                     break;
                 }
             }
-            if (deskDevContext != null)
+            if (groupContext != null)
             {
-                spDependenciesContent.Children.Remove(deskDevContext);
+                spDependenciesContent.Children.Remove(groupContext);
                 brMinimizingButton.Background = GetMinimizedBackgroundVal();
                 if (CanMaximized())
                 {
@@ -470,17 +470,17 @@ namespace Constructor.Desk
                 }; // Ничего не добавили - выходим
 
                 // The history text names the group for one addition and gives a count for several.
-                string deskName = (addedContexts.Count == 1) ?
+                string description = (addedContexts.Count == 1) ?
                     "группы управления \"" + (addedContexts[0].DataContext as ГруппаУправления)?.DisplayName + "\""
                     : $"групп управления ({addedContexts.Count} шт.)";
 
-                ConfigHistoryManager.PlaceCommand($"добавления {deskName} в идентификатор \"{идентификатор.DisplayName}\"", 
+                ConfigHistoryManager.PlaceCommand($"добавления {description} в идентификатор \"{идентификатор.DisplayName}\"", 
                         undo: () =>
                         {
                             // Удаление добавленных элементов
-                            foreach (var dcg in addedContexts)
+                            foreach (var ctx in addedContexts)
                             {
-                                dcg.RemoveSelf();
+                                ctx.RemoveSelf();
                             }
                             InvalidateCounters();
                             if (spDependenciesContent.Children.Count == 0)
