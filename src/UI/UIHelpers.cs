@@ -840,8 +840,6 @@ namespace Constructor.UI
         public static List<object> GetChapterAccessableObjects(DeskChapter deskChapter, AddFromDeskChapterFilters type)
         {
             var lst = new List<object>();
-            var mainWindow = Application.Current.MainWindow as MainWindow; // создаем переменную ссылки на MainWindow.xaml
-            var mainTree = mainWindow.mainConfig;
 
             var alldirs = ((Application.Current.MainWindow as MainWindow).ldКонфигурация).GetLogicalChildCollection<DeskDirection>(); // список всех направлений
             for (var i = 0; i < alldirs.Count; i++)
