@@ -18,7 +18,6 @@ namespace Constructor.UI
 
             var item = values[0];
             bool isSelected = values[1] is bool && (bool)values[1];
-            bool isHovered = values[2] is bool && (bool)values[2];
             bool isEnabled = values[3] is bool && (bool)values[3];
 
             // Selection beats every other state, so a selected disabled item is still drawn white.
