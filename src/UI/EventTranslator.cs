@@ -289,15 +289,15 @@ namespace Constructor.UI
         }
 
         /// <summary>
-        /// evtType is the 2-bit reason type taken from bits 12-13 of the record's type field, so it
+        /// reasonType is the 2-bit reason type taken from bits 12-13 of the record's type field, so it
         /// is 0 to 3. Types 2 and 3 always give an empty context.
         /// </summary>
-        public static string GetEventCntxString(int evtType, uint reason)
+        public static string GetEventCntxString(int reasonType, uint reason)
         {
             // Layout for type 0: bits 0-3 block type, bits 4-7 context type, bits 8-15 element
             // number, bits 16-23 block number. For example, reason 0x00030291 gives block 1,
             // context 9, element 2 and block number 3.
-            if (evtType == 0)
+            if (reasonType == 0)
             {
                 uint uBlockType = (reason & 15);
                 uint uContextType = ((reason >> 4) & 15);
@@ -341,7 +341,7 @@ namespace Constructor.UI
                 }
                 return sres;
             }
-            else if (evtType == 1)
+            else if (reasonType == 1)
             {
 
                 // Layout for type 1: bits 0-3 descriptor type, bits 4-7 subtype, bits 8-17 object
