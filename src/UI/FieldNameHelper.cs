@@ -133,14 +133,14 @@ namespace Constructor.UI
                 if (parent is ПриборПриемноКонтрольный)
                 {
                     if (panelName == "")
-                        panelName = GenerateParentDeviceLocalizedName(parent as ПриборПриемноКонтрольный);
+                        panelName = GenerateParentDeviceLocalizedName(parent);
                     else
-                        outerPanelName = GenerateParentDeviceLocalizedName(parent as ПриборПриемноКонтрольный);
+                        outerPanelName = GenerateParentDeviceLocalizedName(parent);
                 }
                 else
                 if (parent is BaseDevClass)
                 {
-                    sDevName = GenerateParentDeviceLocalizedName(parent as BaseDevClass);
+                    sDevName = GenerateParentDeviceLocalizedName(parent);
                 }
 
                 if (parent != null)
