@@ -23,11 +23,11 @@ namespace Constructor.UI
             object model = value;
 
             // Если value — контекст клапана
-            if (value is TreeItems.BaseValveContextClass cls)
+            if (value is TreeItems.BaseValveContextClass valveContext)
             {
                 // A valve context whose parent is not a valve is not unwrapped and is probed for
                 // DisplayName itself.
-                if (cls.Parent is TreeItems.Клапан klap)
+                if (valveContext.Parent is TreeItems.Клапан klap)
                     return klap.ItemText;
             }
             // Если value — контрол, попробуем взять DataContext

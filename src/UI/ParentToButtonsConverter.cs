@@ -47,7 +47,7 @@ namespace Constructor.UI
             string name = "—";
             object model = obj;
 
-            if (obj is TreeItems.BaseValveContextClass cls && cls.Parent is TreeItems.Клапан klap)
+            if (obj is TreeItems.BaseValveContextClass valveContext && valveContext.Parent is TreeItems.Клапан klap)
             {
                 name = klap.ItemText;
             }
