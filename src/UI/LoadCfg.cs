@@ -125,11 +125,11 @@ namespace Constructor.UI
 		/// Only a lowercase "0x" prefix with at least one digit after it counts; ParseElement
 		/// lowercases the value before calling this.
 		/// </summary>
-		private static bool IsHexadecimal(string hc)
+		private static bool IsHexadecimal(string text)
 		{
-			if (hc.Length <= 2)
+			if (text.Length <= 2)
 				return false;
-			if (hc[0] != '0' || hc[1] != 'x')
+			if (text[0] != '0' || text[1] != 'x')
 				return false;
 			return true;
 		}
@@ -138,9 +138,9 @@ namespace Constructor.UI
 		/// Only an optional minus and digits, the whole string, pass; anything else is left to
 		/// ParseElement's null.
 		/// </summary>
-		private static bool IsDecimal(string hc)
+		private static bool IsDecimal(string text)
 		{
-			if (Regex.IsMatch(hc, @"^-?[0-9]{1,}$"))
+			if (Regex.IsMatch(text, @"^-?[0-9]{1,}$"))
 				return true;
 			else
 				return false;
