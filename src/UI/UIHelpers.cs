@@ -1011,8 +1011,7 @@ namespace Constructor.UI
         public static List<object> GetValveAccessableObjects(Клапан accessorObject, AddFromValveFilters type)
         {
             var lst = new List<object>();
-            var mainWindow = Application.Current.MainWindow as MainWindow; // создаем переменную ссылки на MainWindow.xaml
-            var mainTree = mainWindow.mainConfig;
+            var mainTree = (Application.Current.MainWindow as MainWindow).mainConfig;
 
             for (var k = 0; k < mainTree.Items.Count; k++) // if наняли ребёнка
                 lst.AddRange(EnumTvObjects(accessorObject, type, mainTree.Items[k] as TreeViewItem));
@@ -1025,8 +1024,7 @@ namespace Constructor.UI
         public static List<object> GetDirectionAccessableObjects(DeskDirection accessorObject)
         {
             var lst = new List<object>();
-            var mainWindow = Application.Current.MainWindow as MainWindow; // создаем переменную ссылки на MainWindow.xaml
-            var mainTree = mainWindow.mainConfig;
+            var mainTree = (Application.Current.MainWindow as MainWindow).mainConfig;
 
             for (var k = 0; k < mainTree.Items.Count; k++) // if наняли ребёнка
                 lst.AddRange(EnumTvObjects(accessorObject, mainTree.Items[k] as TreeViewItem));
@@ -1053,8 +1051,7 @@ namespace Constructor.UI
         public static List<object> GetZoneAccessableObjects(DeskZone accessorObject)
         {
             var lst = new List<object>();
-            var mainWindow = Application.Current.MainWindow as MainWindow; // создаем переменную ссылки на MainWindow.xaml
-            var mainTree = mainWindow.mainConfig;
+            var mainTree = (Application.Current.MainWindow as MainWindow).mainConfig;
 
             for (var k = 0; k < mainTree.Items.Count; k++) // if наняли ребёнка
                 lst.AddRange(EnumTvObjects(accessorObject, mainTree.Items[k] as TreeViewItem));
@@ -1167,16 +1164,14 @@ namespace Constructor.UI
         /// </summary>
         public static void ClearProperties()
         {
-            var mainWindow = Application.Current.MainWindow as MainWindow;
-            mainWindow.ClearProperties();
+            (Application.Current.MainWindow as MainWindow).ClearProperties();
         }
         /// <summary>
         /// Очистить выделение
         /// </summary>
         public static void ClearSelection()
         {
-            var mainWindow = Application.Current.MainWindow as MainWindow;
-            mainWindow.ClearSelection(true, null);
+            (Application.Current.MainWindow as MainWindow).ClearSelection(true, null);
         }
         
         /// <summary>
