@@ -98,7 +98,7 @@ namespace Constructor.UI
         public static void AddBlocksToTree(object dialog, ПриборПриемноКонтрольный ппк)
         {
             var mainWnd = Application.Current.MainWindow as MainWindow;
-            var listBlocks = dialog as AddBlocks;
+            var addBlocksDialog = dialog as AddBlocks;
 
             // The last item is taken before any block is added, so it refers to the block that was
             // last before this call, or null when the device had no children.
@@ -106,8 +106,8 @@ namespace Constructor.UI
             BaseAddFormsClass values;
             // Values come either from the AddBlocks dialog or from a CreateConfig form. Any other
             // type of dialog leads to a NullReferenceException here.
-            if (listBlocks == null) values = (dialog as CreateConfig).Values; 
-            else values = listBlocks.Values;
+            if (addBlocksDialog == null) values = (dialog as CreateConfig).Values; 
+            else values = addBlocksDialog.Values;
             var addedBlocks = new List<object>();
 
             // Every created block goes both into the tree and into addedBlocks, so that undo
