@@ -327,9 +327,8 @@ namespace Constructor.UI
         /// </summary>
         public static List<DeskID> FindDeskIDListByTMKey(char[] TMKey)
         {
-            var mainWnd = Application.Current.MainWindow as MainWindow; 
             var didlist = new List<DeskID>(); // список идентификаторов которым принадлежит ключ ТМ
-            var alldidlist = mainWnd.ldУправление.dfИдентификаторы.GetLogicalChildCollection<DeskID>(); // список всех идентификаторов
+            var alldidlist = (Application.Current.MainWindow as MainWindow).ldУправление.dfИдентификаторы.GetLogicalChildCollection<DeskID>(); // список всех идентификаторов
             // The key comparison is ordinal and ignores case. Two keys that differ only in letter
             // case count as the same.
             var tmkey = new string(TMKey);
@@ -353,8 +352,7 @@ namespace Constructor.UI
         /// <returns></returns>
         public static DeskID FindDeskIDByTMKey(char[] TMKey, Идентификатор идентификатор)
         {
-            var mainWnd = Application.Current.MainWindow as MainWindow; 
-            var alldidlist = mainWnd.ldУправление.dfИдентификаторы.GetLogicalChildCollection<DeskID>();
+            var alldidlist = (Application.Current.MainWindow as MainWindow).ldУправление.dfИдентификаторы.GetLogicalChildCollection<DeskID>();
 
             var tmkey = new string(TMKey);
             for (var i = 0; i < alldidlist.Count; i++)
