@@ -740,7 +740,7 @@ namespace Constructor.UI
         public static List<object> GetIDAccessableObjects(DeskID deskID)
         { 
             var lst = new List<object>();
-            var alldglist = ((Application.Current.MainWindow as MainWindow).ldУправление.dfГруппыУправления).GetLogicalChildCollection<DeskControlGroup>(); // список всех идентификаторов
+            var alldglist = ((Application.Current.MainWindow as MainWindow).ldУправление.dfГруппыУправления).GetLogicalChildCollection<DeskControlGroup>(); // список всех групп управления
             for (var i = 0; i < alldglist.Count; i++)
             {
                 // Only control groups the identifier is not yet bound to are offered.
