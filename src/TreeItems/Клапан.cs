@@ -157,22 +157,22 @@ namespace Constructor.TreeItems
             };
 
 
-            bool isCtrActive = false;
-            bool isMonActive = false;
-            bool isMlstActive = false;
-            bool isDotActive = false;
-            bool isVtnActive = false;
-            bool isHtrActive = false;
+            bool isCloseMonitorActive = false;
+            bool isOpenMonitorActive = false;
+            bool isOpenKeyActive = false;
+            bool isCloseKeyActive = false;
+            bool isVentKeyActive = false;
+            bool isHeaterKeyActive = false;
 
             // Any type not listed leaves every flag false, so all six slots are released.
             switch (Тип)
             {
                 case ПеречислениеТипКлапана.ТехВент:
-                    isVtnActive = true;
+                    isVentKeyActive = true;
                     break;
 
                 case ПеречислениеТипКлапана.ТехНагрев:
-                    isHtrActive = true;
+                    isHeaterKeyActive = true;
                     break;
 
                 case ПеречислениеТипКлапана.Этажный:
@@ -186,21 +186,21 @@ namespace Constructor.TreeItems
                         _тактика = ПеречислениеТактикиКлапана.РеверсивныйСЭД;
                         PropertyNotify(nameof(Тактика));
                     }
-                    isMonActive = isCtrActive = isMlstActive = isDotActive = true;
+                    isOpenMonitorActive = isCloseMonitorActive = isOpenKeyActive = isCloseKeyActive = true;
                     // НаУдержание needs no open relay. НаОткрывание needs no close relay.
-                    if (this.Тактика == ПеречислениеТактикиКлапана.НаУдержание) isMlstActive = false;
-                    else if (this.Тактика == ПеречислениеТактикиКлапана.НаОткрывание) isDotActive = false;
+                    if (this.Тактика == ПеречислениеТактикиКлапана.НаУдержание) isOpenKeyActive = false;
+                    else if (this.Тактика == ПеречислениеТактикиКлапана.НаОткрывание) isCloseKeyActive = false;
                     break;
             }
 
             // Order matters. Loops bind before relays, and each slot takes the first free device
             // left by the ones before it.
-            AddRemove(ШСОткр, isMonActive, true);
-            AddRemove(ШСЗакр, isCtrActive, true);
-            AddRemove(КлючРелеОткр, isMlstActive, false);
-            AddRemove(КлючРелеЗакр, isDotActive, false);
-            AddRemove(КлючРеле22Вент, isVtnActive, false);
-            AddRemove(КлючРеле22Нагр, isHtrActive, false);
+            AddRemove(ШСОткр, isOpenMonitorActive, true);
+            AddRemove(ШСЗакр, isCloseMonitorActive, true);
+            AddRemove(КлючРелеОткр, isOpenKeyActive, false);
+            AddRemove(КлючРелеЗакр, isCloseKeyActive, false);
+            AddRemove(КлючРеле22Вент, isVentKeyActive, false);
+            AddRemove(КлючРеле22Нагр, isHeaterKeyActive, false);
 
             // Синхронизация типов
             if (ШСОткр.Tag is Шлейф openMonitor) { openMonitor.Тип = ПеречислениеТипШлейфа.Технологический; openMonitor.Тшст = ПеречислениеТактикиШСТ.КонтрольПоложения; openMonitor.КонтрольПоложенияШСТ = ПеречислениеКонтрольПоложенияШСТ.Открытия; }
