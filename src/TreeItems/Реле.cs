@@ -254,14 +254,14 @@ namespace Constructor.TreeItems
             IconImage = ImageHelper.GetResourceImageSource("m_imgRele16x16");
             FontWeight = FontWeights.Normal;
             ContextMenu = new ContextMenu();
-            MenuItem Mi_Copy = new MenuItem
+            MenuItem mi = new MenuItem
             {
                 Icon = Application.Current.Resources["m_imgDistribute_16x16"],
                 Header = Application.Current.Resources["m_имяРаспространить"]
             };
-            Mi_Copy.Click += Mi_ClickРаспространить;
+            mi.Click += Mi_ClickРаспространить;
             ContextMenuOpening += Реле_ContextMenuOpening;
-            ContextMenu.Items.Add(Mi_Copy);
+            ContextMenu.Items.Add(mi);
         }
 
         private void Реле_ContextMenuOpening(object sender, ContextMenuEventArgs e)
