@@ -106,11 +106,11 @@ namespace Constructor.TreeItems
             SaveCfg.CloseRootObject();
         }
 
-        void Create(BaseTreeViewItemClass baseDevClass)
+        void Create(BaseTreeViewItemClass parent_item)
         {
             serialize = Save;
             contextType = SerializeContextType.РИП;
-            Parent_item = baseDevClass;
+            Parent_item = parent_item;
 
             vts = new ВТС(this);
             inPow = new Питание(this);
