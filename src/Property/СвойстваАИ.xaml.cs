@@ -68,13 +68,13 @@ namespace Constructor.Property
                     // text is never empty.
                     string oldValueDecriptiom = EnumHelper.DisplayName(oldValueEnum) ?? oldValueEnum.ToString();
                     string newValueDecriptiom = EnumHelper.DisplayName(newValueEnum) ?? newValueEnum.ToString();
-                    var messFormat = string.Format("изменения исполнения АИ №{0} '{1}': '{2}' -> '{3}'", аи.Адрес, аи.Наименование, oldValueDecriptiom, newValueDecriptiom);
+                    var commandName = string.Format("изменения исполнения АИ №{0} '{1}': '{2}' -> '{3}'", аи.Адрес, аи.Наименование, oldValueDecriptiom, newValueDecriptiom);
 
                     // The value is applied first; the undo command only stores both values as
                     // closures for later undo and redo.
                     аи.Исполнение = newValueEnum;
                     if (IsUndo)
-                        ConfigHistoryManager.PlaceCommand(messFormat,
+                        ConfigHistoryManager.PlaceCommand(commandName,
                                                           () => { аи.Исполнение = oldValueEnum; },
                                                           () => { аи.Исполнение = newValueEnum; },
                                                           аи.IconImage);
