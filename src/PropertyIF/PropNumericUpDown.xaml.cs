@@ -197,7 +197,7 @@ namespace Constructor.PropertyIF
 			if (binding == null || binding.ParentBinding == null) return;
 			string propName = binding.ParentBinding.Path.Path;
 
-			dynamic obj = context;
+			dynamic dc = context;
 			string objDescription = "параметра";
 			ImageSource icon = null;
 
@@ -205,8 +205,8 @@ namespace Constructor.PropertyIF
 			// catch then labels the entry by the bound property name instead.
 			try
 			{
-				objDescription = string.Format("АИ №{0} '{1}'", obj.Адрес, obj.Наименование);
-				icon = obj.IconImage;
+				objDescription = string.Format("АИ №{0} '{1}'", dc.Адрес, dc.Наименование);
+				icon = dc.IconImage;
 			}
 			catch
 			{

@@ -60,13 +60,13 @@ namespace Constructor.PropertyIF
 			if (_oldText == newText) return;
 			var context = this.DataContext;
 			if (context == null) return;
-			dynamic obj = context;
+			dynamic dc = context;
 			string propDescription = "параметра";
 			ImageSource icon = null;
 			try
 			{
-				propDescription = string.Format("имени зоны №{0}", obj.ZoneID);
-				icon = obj.IconImage;
+				propDescription = string.Format("имени зоны №{0}", dc.ZoneID);
+				icon = dc.IconImage;
 			}
 			catch
 			{
