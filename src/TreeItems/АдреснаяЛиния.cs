@@ -248,8 +248,7 @@ namespace Constructor.TreeItems
             // left.
             if (targetLine.Items[i] is АдресныйИзвещатель v && v.ParentAccessor == null)
             {
-               var backup = new DeletedDeviceBackup { Device = v, OldVisualIndex = i };
-               deletedBackups.Add(backup);
+               deletedBackups.Add(new DeletedDeviceBackup { Device = v, OldVisualIndex = i });
             }
          }
 

@@ -160,14 +160,12 @@ namespace Constructor.TreeItems
         {
             // The clone takes the first free address on the target line rather than this
             // detector's address; type, execution and name are copied.
-            АдресныйИзвещатель result = new АдресныйИзвещатель(base_line, base_line.GetEmptyAddress())
+            return new АдресныйИзвещатель(base_line, base_line.GetEmptyAddress())
             {
                 Исполнение = this.Исполнение,
                 Тип = this.Тип,
                 Наименование = this.Наименование
             };
-
-            return result;
         }
 
         private void Mi_ClickРаспространить(object sender, RoutedEventArgs e)
