@@ -158,8 +158,7 @@ namespace Constructor.PropertyIF
                     // Вызываем событие, если на подписали
                     if (this.ValueChanged != null)
                     {
-                        PropAlfaNumericBoxEventArgs args = new PropAlfaNumericBoxEventArgs(value);
-                        ValueChanged(this, args);
+                        ValueChanged(this, new PropAlfaNumericBoxEventArgs(value));
                     }
                 }
             }

@@ -44,8 +44,7 @@ namespace Constructor.PropertyIF
             // Установка описания из ValueDescription
             if (cb.SelectedItem is ValueDescription valueDesc)
             {
-                var activeDesc = valueDesc.Description as string;
-                UIHelpers.TrySetHelpText(this, activeDesc);
+                UIHelpers.TrySetHelpText(this, valueDesc.Description as string);
             }
 
             // Only user-driven changes (open drop-down or focus) are recorded; binding updates and
