@@ -181,7 +181,7 @@ namespace Constructor.TreeItems
 
 
         // Сериализация конфигурации в файл
-        public byte[] SerializeConfiguration(string tmpFileName = null)
+        public byte[] SerializeConfiguration(string fileName = null)
         {
             var mw = Window.GetWindow(Application.Current.MainWindow) as MainWindow;
             try
@@ -189,7 +189,7 @@ namespace Constructor.TreeItems
                 // Дата сохрнения конфигурации
                 SaveDate = DateTime.Now;
                 // Запись общей инфы в сериализованный поток
-                Constructor.UI.SaveCfg.OpenFile(tmpFileName);
+                Constructor.UI.SaveCfg.OpenFile(fileName);
                 Клапан.SetAllValveDepsTiming(this);
                 Constructor.UI.SaveCfg.OpenRootObject(this);
                 Constructor.UI.SaveCfg.PutElement("Magic", Magic, 4);
@@ -203,7 +203,7 @@ namespace Constructor.TreeItems
                 // A null file name means the configuration is serialized to memory only; the
                 // empty-project, missing-field and duplicate-key checks are reported only in that
                 // case.
-                if (tmpFileName == null)
+                if (fileName == null)
                 {
                     // Предупреждение о пустом проекте.
                     if (this.Items.Count == 0)
@@ -270,7 +270,7 @@ namespace Constructor.TreeItems
                     for (int j = 0; j < devcol.Count; j++)
                         devcol[j].Save();
 
-                    if (tmpFileName == null)
+                    if (fileName == null)
                     {
                         List<char[]> tmlist = new List<char[]>();
 
@@ -313,9 +313,9 @@ namespace Constructor.TreeItems
 
                 // Only a save to a real file updates FileName, the saved mark, the window caption
                 // and the status message.
-                if (tmpFileName != null)
+                if (fileName != null)
                 {
-                    this.FileName = tmpFileName;
+                    this.FileName = fileName;
                     ConfigHistoryManager.MarkAsSaved();
                     mw.UpdateMainWindowCaption();
                     UIHelpers.ReportStatus((string)Application.Current.Resources["m_имяФайлКонфигурацииСохранен"], -1, -1);
@@ -334,7 +334,7 @@ namespace Constructor.TreeItems
         }
 
         // Десериализация конфигурации из файла
-        public bool DeserializeConfiguration(string tmpFileName)
+        public bool DeserializeConfiguration(string fileName)
         {
             return true;
         }
