@@ -1026,8 +1026,7 @@ namespace Constructor
 
             if (openFileDialog.ShowDialog() == true)
             {
-                string FileName = openFileDialog.FileName;
-                LoadFile(FileName);
+                LoadFile(openFileDialog.FileName);
             }
         }
 
