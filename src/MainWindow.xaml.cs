@@ -443,10 +443,10 @@ namespace Constructor
                     AddToPropertyWindowContext(свойствКЛЮЧ);
                 }
                 else
-                if (cont is Тампер tmp)
+                if (cont is Тампер тампер)
                 {
                     СвойстваТАМПЕР_ВТС свойствТАМПЕР_ВТС =
-                        new СвойстваТАМПЕР_ВТС(ref tmp);
+                        new СвойстваТАМПЕР_ВТС(ref тампер);
                     AddToPropertyWindowContext(свойствТАМПЕР_ВТС);
                 }
                 else
