@@ -169,7 +169,7 @@ namespace Constructor.UIForms
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            this.DialogResult = new bool?(true);
+            this.DialogResult = true;
         }
 
         private void Объекты_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
