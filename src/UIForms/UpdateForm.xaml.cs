@@ -710,8 +710,7 @@ namespace Constructor.UIForms
                                 vts_pgm.NUM = (ushort)(offset / 256);
                                 var pgmData = FileHelper.StructureToByteArray<VTS_PGM>(vts_pgm);
 
-                                bool res = USBCommands.TransportTxData(m_MonitorWindow.USBHandle, token, destin, (byte)device.Address, UchCmds.EXT, EXUCHCMDS.EXT_FLH_W, pgmData, 0, pgmData.Length, dataout);
-                                if (!res)
+                                if (!USBCommands.TransportTxData(m_MonitorWindow.USBHandle, token, destin, (byte)device.Address, UchCmds.EXT, EXUCHCMDS.EXT_FLH_W, pgmData, 0, pgmData.Length, dataout))
                                     throw new Exception($"Ошибка записи блока {vts_pgm.NUM}");
 
                                 // The percentage is computed before the chunk counts as done, so
