@@ -814,10 +814,9 @@ namespace Constructor.UIForms
             var checkBox = sender as CheckBox;
             if (checkBox == null) return;
 
-            bool? currentState = checkBox.IsChecked;
             // A click on a three-state checkbox can produce null. That is treated as unchecked, so
             // the header only toggles between all and none.
-            bool newState = currentState == true;
+            bool newState = checkBox.IsChecked == true;
             checkBox.IsChecked = newState;
 
             if (NetworkDevices != null)
