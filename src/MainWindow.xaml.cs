@@ -506,17 +506,17 @@ namespace Constructor
                     AddToPropertyWindowContext(свойстваУзлыПитания);
                 }
                 else
-                if (cont is БлокДымоудаления двп)
+                if (cont is БлокДымоудаления бду)
                 {
                     СвойстваБДУ свойтсвБДУ =
-                        new СвойстваБДУ(ref двп);
+                        new СвойстваБДУ(ref бду);
                     AddToPropertyWindowContext(свойтсвБДУ);
                 }
                 else
-                if (cont is Конфигурация цфг)
+                if (cont is Конфигурация конфигурация)
                 {
                     СвойстваКОНФИГУРАЦИЯ свойтсвКОНФИГУРАЦИЯ =
-                        new СвойстваКОНФИГУРАЦИЯ(ref цфг);
+                        new СвойстваКОНФИГУРАЦИЯ(ref конфигурация);
                     AddToPropertyWindowContext(свойтсвКОНФИГУРАЦИЯ);
                 }
                 else
